@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using SPT;
+using UnityEngine;
+
+/// <summary>
+/// Covers visible cards within two index positions; removal or the hammer item uncovers them.
+/// </summary>
+public class CurtainCardAbility : ICardAbility
+{
+	private Card card;
+
+	private GameObject curtain;
+
+	private List<Card> aroundCards = new List<Card>();
+
+	public CurtainCardAbility(Card _card, GameObject curtain)
+	{
+		card = _card;
+		this.curtain = curtain;
+		aroundCards.Clear();
+	}
+
+	public override void UpdateCard(Card _card)
+	{
+		curtain.SetActive(value: false);
+		for (int i = 0; i < _card.GetBottomCardCount(); i++)
+		{
+			// Detaches this card from each card beneath it; a card left with no top cards is
+			// queued to become visible.
+			_card.GetBottomCard(i).RemoveTopCard(_card);
+			if (_card.GetBottomCard(i).GetTopCardCount() <= 0)
+			{
+				SingletonMonoBehaviour<CardHandler>.Instance.willbeVisibleCards.Add(_card.GetBottomCard(i));
+			}
+		}
+		SingletonMonoBehaviour<CardHandler>.Instance.ChangeChanceCard();
+		Singleton<QuestManager>.Instance.UpdateRemoveCurtainCardQuest(1);
+		GooglePlayPopupHandler.ReportRemoveCurtainCardQuest();
+	}
+
+	public override void UpdateCardAfterAnimation(Card _card)
+	{
+		for (int i = 0; i < aroundCards.Count; i++)
+		{
+			aroundCards[i].SetCurtainImage(value: false);
+		}
+	}
+
+	public override void UpdateUseHammerItem()
+	{
+		for (int i = 0; i < aroundCards.Count; i++)
+		{
+			aroundCards[i].SetCurtainImage(value: false);
+		}
+	}
+
+	public override void UpdateVisibleCard(bool isVisible)
+	{
+		if (isVisible)
+		{
+			int num = (int)card.GetIndex.x - 2;
+			int num2 = (int)card.GetIndex.x + 2;
+			int num3 = (int)card.GetIndex.y + 2;
+			int num4 = (int)card.GetIndex.y - 2;
+			Card otherCard = null;
+			for (int i = 0; i < SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList.Count; i++)
+			{
+				otherCard = SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList[i];
+				// Window is inclusive: a curtain at index (5,3) covers visible cards with x 3..7
+				// and y 1..5. Cards already in aroundCards are skipped, so repeated visible
+				// updates add none twice.
+				if (card == otherCard || aroundCards.Contains(otherCard) || (int)otherCard.GetIndex.x < num || (int)otherCard.GetIndex.x > num2 || (int)otherCard.GetIndex.y < num4 || (int)otherCard.GetIndex.y > num3)
+				{
+					continue;
+				}
+				otherCard.SetCurtainImage(value: true);
+				aroundCards.Add(otherCard);
+			}
+		}
+		// Walks backwards so RemoveAt does not shift entries not yet checked; drops covered cards
+		// that are no longer in CardList.
+		for (int num5 = aroundCards.Count - 1; num5 >= 0; num5--)
+		{
+			if (!SingletonMonoBehaviour<CardHandler>.Instance.CardList.Contains(aroundCards[num5]))
+			{
+				aroundCards.RemoveAt(num5);
+			}
+		}
+	}
+}
