@@ -32,6 +32,7 @@ public class Card : BMRecycler
 		MULTIBARRIER,//둥둥
 		CURTAIN,	//블라인드
 		BOMB,		//폭탄
+		GIFT, BALL, BAT,	// PlaySceneHandler's gift, ball and bat cards; no card data holds them
 	}
 
 	//================================================================================
@@ -844,11 +845,11 @@ public class Card : BMRecycler
         // an item is in use, and to the normal handler when none is.
         if (this.IsPlayingAnimation) return;
 
-        if (OnMouseDownEvent != null && PlaySceneHandler.UsingItem == eITEM_TYPE.NONE)
+        if (OnMouseDownEvent != null && PlaySceneHandler.UsingItem == PlaySceneHandler.ITEM.NONE)
         {
             Card.OnMouseDownEvent(this);
         }
-        else if (OnMouseDownEventForItem != null && PlaySceneHandler.UsingItem != eITEM_TYPE.NONE)
+        else if (OnMouseDownEventForItem != null && PlaySceneHandler.UsingItem != PlaySceneHandler.ITEM.NONE)
         {
             Card.OnMouseDownEventForItem(this);
         }

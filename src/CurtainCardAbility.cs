@@ -42,7 +42,7 @@ public class CurtainCardAbility : ICardAbility
 	{
 		for (int i = 0; i < aroundCards.Count; i++)
 		{
-			aroundCards[i].SetCurtainImage(value: false);
+			aroundCards[i].SetCurtainImage(false);
 		}
 	}
 
@@ -50,7 +50,7 @@ public class CurtainCardAbility : ICardAbility
 	{
 		for (int i = 0; i < aroundCards.Count; i++)
 		{
-			aroundCards[i].SetCurtainImage(value: false);
+			aroundCards[i].SetCurtainImage(false);
 		}
 	}
 
@@ -73,7 +73,7 @@ public class CurtainCardAbility : ICardAbility
 				{
 					continue;
 				}
-				otherCard.SetCurtainImage(value: true);
+				otherCard.SetCurtainImage(true);
 				aroundCards.Add(otherCard);
 			}
 		}

@@ -617,7 +617,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         card.transform.localEulerAngles = Vector3.zero;
         card.Init(true);
 
-        card.SetCard(0);
+        card.SetCard(0, null);
         card.SetCardShine(false);
 
         float chaseTimer = 0.7f;

@@ -389,7 +389,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     bool CanCollectCard(Card _card)
     {
-        if (_card.CardAbility == (int)Card.ABILITY.GIFT)
+        if (_card.CardAbility == (int)Card.CARD_ABILITY.GIFT)
         {
             return false;
         }
@@ -399,7 +399,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             return false;
         }
 
-        if (_card.CardAbility == (int)Card.ABILITY.BALL || _card.CardAbility == (int)Card.ABILITY.BAT)
+        if (_card.CardAbility == (int)Card.CARD_ABILITY.BALL || _card.CardAbility == (int)Card.CARD_ABILITY.BAT)
         {
             return CardHandler.Instance.CanCollectCard(_card);
         }
@@ -415,7 +415,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// </summary>
     void OnCardMouseDownEventForItem(Card _card)
     {
-        if (_card.CardAbility == (int)Card.ABILITY.BAT || _card.CardAbility == (int)Card.ABILITY.BALL)
+        if (_card.CardAbility == (int)Card.CARD_ABILITY.BAT || _card.CardAbility == (int)Card.CARD_ABILITY.BALL)
         {
             return;
         }
@@ -506,7 +506,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 UsingItem = ITEM.NONE;
             });
         }
-        else if (_card.CardAbility == (int)Card.ABILITY.GIFT)
+        else if (_card.CardAbility == (int)Card.CARD_ABILITY.GIFT)
         {
             Lock();
 
@@ -578,7 +578,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
                 for(int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
                 {
-                    CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard();
+                    CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard(true);
                 }
             });
         }
@@ -618,7 +618,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 TutorialHandler.Instance.NextTutorialForClick();
             }
 
-            if (_card.CardAbility == (int)Card.ABILITY.DEFAULT)
+            if (_card.CardAbility == (int)Card.CARD_ABILITY.BASE)
             {
                 // Only default cards can be undone. Any other collected card clears the undo.
                 SetUndo(UNDOTYPE.CARD);
@@ -690,7 +690,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 OnCardMoveCallback(_card, isRemove, _cardAbility);
             });
         }
-        else if (_card.CardAbility == (int)Card.ABILITY.GIFT && !_card.IsInkedCard())
+        else if (_card.CardAbility == (int)Card.CARD_ABILITY.GIFT && !_card.IsInkedCard())
         {
             OnCardMouseDownEventForItem(_card);
         }
@@ -836,7 +836,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
         {
-            CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard();
+            CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard(true);
         }
 
         TutorialHandler.Instance.NextTutorial();
@@ -907,7 +907,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         for(int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
         {
-            CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard();
+            CardHandler.Instance.VisibleCardList[i].UpdateVisibleCard(true);
         }
     }
 

@@ -36,7 +36,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
     [SerializeField]
     private GameObject tutorial;
     
-    private PriveLio.Data.Level levelData = null;
+    private Data.Level levelData = null;
     /// <summary>
     /// Guards against double taps: set on a play or item tap and cleared only by each path's
     /// callback or on re-entry.
@@ -153,7 +153,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
 
         // levelData is read on the next line before the null check below, so a param that is not a
         // Level throws there.
-        this.levelData = param as PriveLio.Data.Level;
+        this.levelData = param as Data.Level;
         
         if(levelData.levelCost > Wallet.GetItemCount("coin"))
         {

@@ -1,0 +1,4 @@
+/// <summary>A plain card.</summary>
+public class BaseCardAbility : ICardAbility
+{
+}

@@ -1,0 +1,8 @@
+namespace Data
+{
+	public class GameRecord
+	{
+		public int currentPackageIndex;
+		public int currentLevelIndex;
+	}
+}

@@ -1,0 +1,8 @@
+namespace Data
+{
+	public class PackRecord
+	{
+		public bool isClearPack;
+		public bool isClearAnimation;
+	}
+}

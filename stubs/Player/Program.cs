@@ -1,0 +1,194 @@
+// Stand-in for the game engine's player: boots the first scene (EmptyScene), runs the frame loop,
+// and turns typed commands from standard input into taps, button presses and keys (see README).
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+
+public static class Program
+{
+    const float SettleSeconds = 0.5f;
+    static GameObject hovered;
+
+    public static int Main(string[] args)
+    {
+        CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
+        if (args.Length > 0) Scene.ChangeTo(args[0], null);
+        else Application.LoadLevel(nameof(EmptyScene));
+        Run(1f);
+
+        string line;
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
+        {
+            var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) continue;
+            try
+            {
+                Execute(words[0].ToLowerInvariant(), words.Skip(1).ToArray());
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+            {
+                Console.WriteLine("? " + e.Message);
+            }
+        }
+        PlayerPrefs.Save();
+        return 0;
+    }
+
+    static void Execute(string command, string[] a)
+    {
+        switch (command)
+        {
+            case "show": Show(); return;
+            case "wait": Run(float.Parse(a[0], CultureInfo.InvariantCulture)); return;
+            case "quit": Application.Quit(); return;
+            case "click": Click(a[0], a.Length > 1 ? a[1] : null); break;
+            case "tap": Tap(Find(string.Join(" ", a)), 0); break;
+            case "rtap": Tap(Find(string.Join(" ", a)), 1); break;
+            case "hover": Hover(Find(string.Join(" ", a))); break;
+            case "key":
+                Input.Press(Key(a[0]));
+                Frame();
+                Input.Release(Key(a[0]));
+                break;
+            case "hold": Input.Press(Key(a[0])); break;
+            case "release": Input.Release(Key(a[0])); break;
+            case "scroll": Input.Scroll(float.Parse(a[0], CultureInfo.InvariantCulture)); break;
+            case "mouse": Input.mousePosition = new Vector3(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture)); break;
+            default: Console.WriteLine("? unknown command " + command); return;
+        }
+        Frame();
+        Run(SettleSeconds);
+    }
+
+    static KeyCode Key(string name) => Enum.Parse<KeyCode>(name, true);
+
+    static void Frame()
+    {
+        if (hovered != null) hovered.SendMessage("OnMouseOver", null, SendMessageOptions.DontRequireReceiver);
+        Engine.Frame();
+    }
+
+    static void Run(float seconds)
+    {
+        int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Time.deltaTime));
+        for (int i = 0; i < frames && !Engine.QuitRequested; i++) Frame();
+    }
+
+    static IEnumerable<GameObject> VisibleRoots() =>
+        Engine.Roots.Where(g => g.activeInHierarchy && (g.hideFlags & HideFlags.HideInHierarchy) == 0).ToList();
+
+    /// <summary>Each child's name, with #k added for the k-th later sibling of the same name.</summary>
+    static IEnumerable<(GameObject obj, string name)> Children(GameObject g)
+    {
+        var seen = new Dictionary<string, int>();
+        foreach (Transform t in g.transform)
+        {
+            seen.TryGetValue(t.name, out int k);
+            seen[t.name] = k + 1;
+            yield return (t.gameObject, k == 0 ? t.name : t.name + "#" + k);
+        }
+    }
+
+    static void Show()
+    {
+        foreach (var root in VisibleRoots())
+        {
+            Console.WriteLine("== " + root.name);
+            ShowTree(root, root.name);
+        }
+    }
+
+    static void ShowTree(GameObject g, string path)
+    {
+        if (!g.activeInHierarchy) return;
+        var text = g.GetComponent<TextMeshPro>();
+        if (text != null) Console.WriteLine(path + ": " + text.text);
+        var sprite = g.GetComponent<tk2dBaseSprite>();
+        if (sprite != null) Console.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
+    }
+
+    static GameObject Find(string path)
+    {
+        var parts = path.Split('/');
+        var g = VisibleRoots().LastOrDefault(r => r.name == parts[0]);
+        for (int i = 1; g != null && i < parts.Length; i++)
+            g = Children(g).Where(c => c.name == parts[i]).Select(c => c.obj).FirstOrDefault();
+        if (g == null) throw new ArgumentException("nothing at " + path);
+        return g;
+    }
+
+    static bool Locked()
+    {
+        if (Scene.IsLocked) Console.WriteLine("(locked)");
+        return Scene.IsLocked;
+    }
+
+    static bool Has(GameObject g, string method) =>
+        g.GetComponents<MonoBehaviour>().Any(m => m.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic) != null);
+
+    /// <summary>A button press: to the top popup that has the method, else to the active scene object that has it.</summary>
+    static void Click(string method, string buttonName)
+    {
+        if (Locked()) return;
+        var roots = VisibleRoots().ToList();
+        var popup = roots.LastOrDefault(r => r.GetComponent<IPopupWnd>() != null);
+        GameObject target = popup != null && Has(popup, method) ? popup : null;
+        target ??= roots.Where(r => r.GetComponent<IPopupWnd>() == null)
+            .SelectMany(r => r.GetComponentsInChildren<MonoBehaviour>()).Select(m => m.gameObject).FirstOrDefault(g => Has(g, method));
+        if (target == null) throw new ArgumentException("no active object has " + method);
+
+        if (buttonName == null)
+        {
+            target.SendMessage(method, null, SendMessageOptions.DontRequireReceiver);
+            return;
+        }
+        var button = target.transform.root.GetComponentsInChildren<Transform>().Select(t => t.gameObject).FirstOrDefault(g => g.name == buttonName)
+            ?? throw new ArgumentException("no button " + buttonName);
+        var item = button.GetComponent<tk2dUIItem>() ?? button.AddComponent<tk2dUIItem>();
+        item.sendMessageTarget = target;
+        item.SendMessageOnClickMethodName = method;
+        item.SimulateClick();
+    }
+
+    /// <summary>A touch on the object (button 0) or a right-button press (1), with the pointer on it.</summary>
+    static void Tap(GameObject g, int button)
+    {
+        if (Locked()) return;
+        var cam = UnityEngine.Object.FindObjectOfType<Camera>();
+        if (cam != null) Input.mousePosition = cam.WorldToScreenPoint(g.transform.position);
+        if (button == 1)
+        {
+            Hover(g);
+            Input.Press(KeyCode.Mouse1);
+            Frame();
+            Input.Release(KeyCode.Mouse1);
+            return;
+        }
+        var receiver = g;
+        while (receiver.transform.parent != null && !Has(receiver, "OnMouseDown")) receiver = receiver.transform.parent.gameObject;
+        var collider = receiver.GetComponent<BoxCollider>();
+        if (collider != null && (!collider.enabled || collider.size == Vector3.zero))
+        {
+            Console.WriteLine("(nothing to tap)");
+            return;
+        }
+        Input.Press(KeyCode.Mouse0);
+        receiver.SendMessage("OnMouseDown", null, SendMessageOptions.DontRequireReceiver);
+        Frame();
+        Input.Release(KeyCode.Mouse0);
+        receiver.SendMessage("OnMouseUp", null, SendMessageOptions.DontRequireReceiver);
+    }
+
+    static void Hover(GameObject g)
+    {
+        if (hovered == g) return;
+        if (hovered != null) hovered.SendMessage("OnMouseExit", null, SendMessageOptions.DontRequireReceiver);
+        hovered = g;
+        g.SendMessage("OnMouseEnter", null, SendMessageOptions.DontRequireReceiver);
+    }
+}

@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>
+/// Starts each test as a fresh run of the game on a fresh save folder: the engine's objects, time
+/// and PlayerPrefs, and the game's loaded data, are dropped.
+/// </summary>
+static class Harness
+{
+    public static string SaveDir { get; private set; }
+
+    public static void FreshSave()
+    {
+        SaveDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+        Restart();
+    }
+
+    /// <summary>A new run on the same save folder: what was saved is read back from disk.</summary>
+    public static void Restart()
+    {
+        Engine.Reset();
+        Clear(typeof(DataContainer<Data.Root>), "data");
+        Clear(typeof(PriveLio.Wallet), "items");
+        Clear(typeof(Singleton<LocalizationManager>), "instance");
+        Clear(typeof(Singleton<SPT.QuestManager>), "instance");
+        Clear(typeof(PriveLio.Context.BMPlatform), "_installed");
+    }
+
+    static void Clear(Type type, string field) =>
+        type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+
+    /// <summary>Boots EmptyScene as the player does and runs frames for that long.</summary>
+    public static void Boot(float seconds = 1f)
+    {
+        Application.LoadLevel("EmptyScene");
+        Engine.Run(seconds);
+    }
+}
