@@ -13,29 +13,42 @@ public static class Program
     const float SettleSeconds = 0.5f;
     static GameObject hovered;
 
+    static System.IO.TextWriter output = Console.Out;
+
     public static int Main(string[] args)
     {
         CultureInfo.DefaultThreadCurrentCulture = CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
-        if (args.Length > 0) Scene.ChangeTo(args[0], null);
-        else Application.LoadLevel(nameof(EmptyScene));
-        Run(1f);
-
+        Boot(args.Length > 0 ? args[0] : null);
         string line;
-        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
-        {
-            var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
-            if (words.Length == 0 || words[0].StartsWith("#")) continue;
-            try
-            {
-                Execute(words[0].ToLowerInvariant(), words.Skip(1).ToArray());
-            }
-            catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
-            {
-                Console.WriteLine("? " + e.Message);
-            }
-        }
+        while (!Engine.QuitRequested && (line = Console.ReadLine()) != null) Console.Write(Execute(line));
         PlayerPrefs.Save();
         return 0;
+    }
+
+    /// <summary>Boots EmptyScene, or opens the named scene directly, and runs a second of frames.</summary>
+    public static void Boot(string scene = null)
+    {
+        hovered = null;
+        if (scene != null) Scene.ChangeTo(scene, null);
+        else Application.LoadLevel(nameof(EmptyScene));
+        Run(1f);
+    }
+
+    /// <summary>Runs one typed command and gives back what it prints.</summary>
+    public static string Execute(string line)
+    {
+        var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#")) return "";
+        output = new System.IO.StringWriter();
+        try
+        {
+            Execute(words[0].ToLowerInvariant(), words.Skip(1).ToArray());
+        }
+        catch (Exception e) when (e is FormatException || e is ArgumentException || e is IndexOutOfRangeException)
+        {
+            output.WriteLine("? " + e.Message);
+        }
+        return output.ToString();
     }
 
     static void Execute(string command, string[] a)
@@ -58,7 +71,7 @@ public static class Program
             case "release": Input.Release(Key(a[0])); break;
             case "scroll": Input.Scroll(float.Parse(a[0], CultureInfo.InvariantCulture)); break;
             case "mouse": Input.mousePosition = new Vector3(float.Parse(a[0], CultureInfo.InvariantCulture), float.Parse(a[1], CultureInfo.InvariantCulture)); break;
-            default: Console.WriteLine("? unknown command " + command); return;
+            default: output.WriteLine("? unknown command " + command); return;
         }
         Frame();
         Run(SettleSeconds);
@@ -97,7 +110,7 @@ public static class Program
     {
         foreach (var root in VisibleRoots())
         {
-            Console.WriteLine("== " + root.name);
+            output.WriteLine("== " + root.name);
             ShowTree(root, root.name);
         }
     }
@@ -106,9 +119,9 @@ public static class Program
     {
         if (!g.activeInHierarchy) return;
         var text = g.GetComponent<TextMeshPro>();
-        if (text != null) Console.WriteLine(path + ": " + text.text);
+        if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
-        if (sprite != null) Console.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 
@@ -124,7 +137,7 @@ public static class Program
 
     static bool Locked()
     {
-        if (Scene.IsLocked) Console.WriteLine("(locked)");
+        if (Scene.IsLocked) output.WriteLine("(locked)");
         return Scene.IsLocked;
     }
 
@@ -174,7 +187,7 @@ public static class Program
         var collider = receiver.GetComponent<BoxCollider>();
         if (collider != null && (!collider.enabled || collider.size == Vector3.zero))
         {
-            Console.WriteLine("(nothing to tap)");
+            output.WriteLine("(nothing to tap)");
             return;
         }
         Input.Press(KeyCode.Mouse0);

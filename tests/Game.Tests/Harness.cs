@@ -35,10 +35,11 @@ static class Harness
     static void Clear(Type type, string field) =>
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
 
-    /// <summary>Boots EmptyScene as the player does and runs frames for that long.</summary>
-    public static void Boot(float seconds = 1f)
+    /// <summary>Typed player commands, one a line; gives back what they print.</summary>
+    public static string Play(params string[] commands)
     {
-        Application.LoadLevel("EmptyScene");
-        Engine.Run(seconds);
+        var output = new System.Text.StringBuilder();
+        foreach (var command in commands) output.Append(Program.Execute(command));
+        return output.ToString();
     }
 }
