@@ -7,7 +7,7 @@ using UnityEngine;
 /// still on the board; VisibleCardList the uncovered ones that can be played (the same list
 /// instance for the whole level, as DeckHandler keeps it).
 /// </summary>
-public class CardHandler : SingletonMonoBehaviour<CardHandler>
+public partial class CardHandler : SingletonMonoBehaviour<CardHandler>
 {
 	public List<Card> willbeVisibleCards = new List<Card>();
 
@@ -59,26 +59,6 @@ public class CardHandler : SingletonMonoBehaviour<CardHandler>
 	}
 
 	public void AnimationStartProduction()
-	{
-	}
-
-	public void UseHammerItem(bool isOn)
-	{
-	}
-
-	public void UpdateUseHammerItem(Card card)
-	{
-	}
-
-	public void UseWaveItem()
-	{
-	}
-
-	public void UseBombItem()
-	{
-	}
-
-	public void UndoCard(Vector3 fromPosition, Action onComplete)
 	{
 	}
 
