@@ -247,8 +247,7 @@ public class GooglePlayPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         if(Context.SocialPlatformBase.Authenticated == false)
             return;
 
-        // This reads the "visitday" category, the same one ReportVisitQuest uses.
-        const string category = "visitday";
+        const string category = "combo";
 
         List<QuestData> datas = QuestManager.Instance.Quests[category];
         for(int i = 0; i < datas.Count; ++i)

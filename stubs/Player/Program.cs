@@ -168,7 +168,7 @@ public static class Program
         item.SimulateClick();
     }
 
-    /// <summary>A touch on the object (button 0) or a right-button press (1), with the pointer on it.</summary>
+    /// <summary>A touch on the object (button 0; on a button it presses it) or a right-button press (1), with the pointer on it.</summary>
     static void Tap(GameObject g, int button)
     {
         if (Locked()) return;
@@ -180,6 +180,12 @@ public static class Program
             Input.Press(KeyCode.Mouse1);
             Frame();
             Input.Release(KeyCode.Mouse1);
+            return;
+        }
+        var uiItem = g.GetComponent<tk2dUIItem>();
+        if (uiItem != null)
+        {
+            uiItem.SimulateClick();
             return;
         }
         var receiver = g;

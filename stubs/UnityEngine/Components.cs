@@ -1,7 +1,7 @@
 // Stand-in for the game engine's (Unity's) built-in components and assets: an orthographic Camera
 // with world/screen conversion, Renderers whose bounds are a unit quad under their transform,
 // Material, blank Texture, Animator (no animation is played: triggers are recorded), colliders, and
-// the Social API (signs in locally and records what is reported).
+// the Social API (handing on to the games sign-in stand-in, stubs/GamesSignIn).
 using System;
 using System.Collections.Generic;
 
@@ -130,34 +130,22 @@ namespace UnityEngine
 {
     using UnityEngine.SocialPlatforms;
 
-    /// <summary>The games sign-in: signs in locally, records the scores reported, shows nothing.</summary>
+    /// <summary>The games sign-in, as the active platform (stubs/GamesSignIn) answers it.</summary>
     public static class Social
     {
         class LocalUser : ILocalUser
         {
-            public bool authenticated { get; set; }
-            public void Authenticate(Action<bool> callback)
-            {
-                authenticated = true;
-                callback?.Invoke(true);
-            }
+            public bool authenticated => GamesSignIn.PlayGames.SignedIn;
+            public void Authenticate(Action<bool> callback) => GamesSignIn.PlayGames.SignIn(callback);
         }
 
         static readonly LocalUser user = new LocalUser();
-        public static readonly List<(long score, string board)> ReportedScores = new List<(long, string)>();
-        public static readonly List<(string id, double progress)> ReportedProgress = new List<(string, double)>();
         public static ILocalUser localUser => user;
 
-        public static void ReportScore(long score, string board, Action<bool> callback)
-        {
-            ReportedScores.Add((score, board));
-            callback?.Invoke(true);
-        }
+        public static void ReportScore(long score, string board, Action<bool> callback) =>
+            GamesSignIn.PlayGames.ReportScore(score, board, callback);
 
-        public static void ReportProgress(string achievementId, double progress, Action<bool> callback)
-        {
-            ReportedProgress.Add((achievementId, progress));
-            callback?.Invoke(true);
-        }
+        public static void ReportProgress(string achievementId, double progress, Action<bool> callback) =>
+            GamesSignIn.PlayGames.ReportProgress(achievementId, progress, callback);
     }
 }

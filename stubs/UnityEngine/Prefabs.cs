@@ -33,7 +33,8 @@ namespace UnityEngine
         /// <summary>
         /// What the scene and prefab files add beyond the blank placeholders, one line each:
         /// "Class.field" gives an array's length or its elements' names (or a single object's name);
-        /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
+        /// "Type+" gives an extra component that objects of that type carry ("Class.field+": the
+        /// GameObject of that field, e.g. a badge's sprite); a prefab name gives the
         /// class it holds when that class has another name.
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
@@ -59,6 +60,9 @@ namespace UnityEngine
             ["itemUsePopup"] = "ItemUseEffect",
             ["LevelClear"] = "LevelClearEffect",
             ["Quest"] = "QuestWidget",
+            ["MainSceneHandler.questBadge+"] = "tk2dSprite",
+            ["PackageSceneHandler.questBadge+"] = "tk2dSprite",
+            ["PlaySceneHandler.questBadge+"] = "tk2dSprite",
         };
 
         static List<Type> componentTypes;
@@ -130,7 +134,10 @@ namespace UnityEngine
                     f.SetValue(c, array);
                 }
                 else if (IsEngineObject(t) && f.GetValue(c) == null)
+                {
                     f.SetValue(c, Make(t, spec ?? f.Name, c.gameObject, chain));
+                    if (f.GetValue(c) is GameObject made && Table.TryGetValue(key + "+", out var part)) made.AddComponent(FindType(part));
+                }
             }
             chain.Remove(c);
         }

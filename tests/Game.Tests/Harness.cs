@@ -30,6 +30,7 @@ static class Harness
         Clear(typeof(Singleton<LocalizationManager>), "instance");
         Clear(typeof(Singleton<SPT.QuestManager>), "instance");
         Clear(typeof(PriveLio.Context.BMPlatform), "_installed");
+        GamesSignIn.PlayGames.Reset();
     }
 
     static void Clear(Type type, string field) =>
