@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Sound effects and music by clip name. There is no audio device here: a sound effect plays
-/// nothing, and the music is remembered as the clip playing. The on/off settings are saved.
+/// nothing, and the music is remembered as the clip playing (its start and stop are logged). The
+/// on/off settings are saved.
 /// </summary>
 public static class BMSoundHelper
 {
@@ -21,8 +22,11 @@ public static class BMSoundHelper
 		{
 			PlayerPrefs.SetInt("SOUND_BGM", value ? 1 : 0);
 			PlayerPrefs.Save();
-			if (!value)
+			if (!value && bgm != null)
+			{
+				Debug.Log("music stopped: " + bgm);
 				bgm = null;
+			}
 		}
 	}
 
@@ -33,7 +37,10 @@ public static class BMSoundHelper
 	public static void PlayBGM(string clip, int delay, bool loop)
 	{
 		if (EnableBGM)
+		{
 			bgm = clip;
+			Debug.Log("music playing: " + clip);
+		}
 	}
 
 	public static bool IsPlaying(string clip)

@@ -122,6 +122,7 @@ public static class Program
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
         if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 

@@ -54,6 +54,7 @@ namespace UnityEngine
             ["StorePopupHandler.items"] = "beginnersluck,5000coins,10000coins,27500coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
             ["HowToPlayPopupHandler.arrows"] = "2",
+            ["tk2dUIScrollPage.pages"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",
             ["CustomStretcher.playTexture"] = "1",
             ["itemUsePopup"] = "ItemUseEffect",
