@@ -473,7 +473,7 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         isAnimation = true;
 
         BMSoundHelper.Play("btn_click");
-        // The scene stays locked until the doubled reward is granted.
+        // The scene stays locked until the doubled reward is granted or the video fails.
         Scene.Lock();
         Context.AdManager.ShowVideo("rewardad",(result) =>
         {
@@ -498,7 +498,8 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             }
             else
             {
-                // When the ad fails, isAnimation stays true and the scene stays locked.
+                isAnimation = false;
+                Scene.Unlock();
                 Scene.ShowPopup("NetworkErrorPopup");
             }
         });

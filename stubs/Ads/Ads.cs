@@ -1,5 +1,6 @@
 // Stand-in for the ads service (SDK) behind the game's AdManager: a rewarded video is always ready
-// and reports that it was watched; the banner is off (height 0). It records the placements shown.
+// and reports that it was watched, unless the network is off (GAME_OFFLINE=1, see Application); the
+// banner is off (height 0). It records the placements shown.
 using System;
 using System.Collections.Generic;
 
@@ -13,7 +14,7 @@ namespace Ads
         public static void Show(string placement, Action<bool> onFinished)
         {
             Shown.Add(placement);
-            onFinished?.Invoke(true);
+            onFinished?.Invoke(UnityEngine.Application.internetReachability != UnityEngine.NetworkReachability.NotReachable);
         }
     }
 

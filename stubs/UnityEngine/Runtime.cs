@@ -30,7 +30,9 @@ namespace UnityEngine
             }
         }
 
-        public static NetworkReachability internetReachability => NetworkReachability.ReachableViaLocalAreaNetwork;
+        /// <summary>Not reachable when the environment variable GAME_OFFLINE is 1.</summary>
+        public static NetworkReachability internetReachability =>
+            Environment.GetEnvironmentVariable("GAME_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork;
         public static bool isEditor => false;
 
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
