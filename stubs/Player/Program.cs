@@ -123,6 +123,8 @@ public static class Program
         var sprite = g.GetComponent<tk2dBaseSprite>();
         if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
         if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
+        var toggle = g.GetComponent<tk2dUIToggleButton>();
+        if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 

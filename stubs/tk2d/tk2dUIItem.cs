@@ -11,6 +11,8 @@ public class tk2dUIItem : MonoBehaviour
     public void SimulateClick()
     {
         if (sendMessageTarget == null || string.IsNullOrEmpty(SendMessageOnClickMethodName)) return;
+        var toggle = GetComponent<tk2dUIToggleButton>();
+        if (toggle != null) toggle.IsOn = !toggle.IsOn;
         sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this, SendMessageOptions.DontRequireReceiver);
     }
 }
