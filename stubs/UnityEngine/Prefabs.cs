@@ -45,6 +45,7 @@ namespace UnityEngine
             ["ReadyPopupHandler.stars"] = "3",
             ["ReadyPopupHandler.hightlightItem"] = "highlight",
             ["ReadyPopupHandler.bombItem"] = "bomb",
+            ["LevelWidget.stars"] = "3",
             ["PlaySceneHandler.btnItems"] = "2",
             ["ComboHandler.combos"] = "5",
             ["SettingPopupHandler.settings"] = "2",

@@ -1,5 +1,7 @@
-// Stand-in for 2D Toolkit's UI button (tk2dUIItem): nothing presses it by itself; SimulateClick
-// sends its method to its target, as a click does.
+// Stand-in for 2D Toolkit's UI button (tk2dUIItem): a touch on it (the engine's OnMouseDown then
+// OnMouseUp, as the player's tap sends them) clicks it; SimulateClick does the same. A click raises
+// OnClick and sends its method to its target.
+using System;
 using UnityEngine;
 
 public class tk2dUIItem : MonoBehaviour
@@ -7,10 +9,28 @@ public class tk2dUIItem : MonoBehaviour
     public GameObject sendMessageTarget;
     public string SendMessageOnClickMethodName = "";
 
-    /// <summary>Sends SendMessageOnClickMethodName, with this item, to the target's components.</summary>
+    /// <summary>Raised on every click.</summary>
+    public event Action OnClick;
+
+    bool pressed;
+
+    /// <summary>Raises OnClick, then sends SendMessageOnClickMethodName, with this item, to the target's components.</summary>
     public void SimulateClick()
     {
+        if (OnClick != null) OnClick();
         if (sendMessageTarget == null || string.IsNullOrEmpty(SendMessageOnClickMethodName)) return;
         sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this, SendMessageOptions.DontRequireReceiver);
+    }
+
+    void OnMouseDown()
+    {
+        pressed = true;
+    }
+
+    void OnMouseUp()
+    {
+        if (!pressed) return;
+        pressed = false;
+        SimulateClick();
     }
 }

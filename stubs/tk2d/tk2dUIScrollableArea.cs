@@ -1,5 +1,6 @@
 // Stand-in for 2D Toolkit's scrollable area (tk2dUIScrollableArea): a scroll position from 0 to 1
-// over content of a given length; it moves nothing itself.
+// over content of a given length. The content container moves up as the list scrolls down (a
+// vertical list); the mouse wheel scrolls it while the pointer rests on the area.
 using System;
 using UnityEngine;
 
@@ -24,6 +25,7 @@ public class tk2dUIScrollableArea : MonoBehaviour
             float v = Mathf.Clamp01(value);
             if (v == scrollValue) return;
             scrollValue = v;
+            MoveContent();
             OnScroll?.Invoke(this);
         }
     }
@@ -35,5 +37,22 @@ public class tk2dUIScrollableArea : MonoBehaviour
     public void SetScrollPercentWithoutEvent(float percent)
     {
         scrollValue = Mathf.Clamp01(percent);
+        MoveContent();
+    }
+
+    float Range => Mathf.Max(0f, contentLength - visibleAreaLength);
+
+    void MoveContent()
+    {
+        if (contentContainer == null) return;
+        var p = contentContainer.transform.localPosition;
+        contentContainer.transform.localPosition = new Vector3(p.x, scrollValue * Range, p.z);
+    }
+
+    /// <summary>The wheel, while the pointer rests here: a turn of N moves the content N units (up scrolls back).</summary>
+    void OnMouseOver()
+    {
+        float wheel = Input.GetAxis("Mouse ScrollWheel");
+        if (wheel != 0 && Range > 0) Value -= wheel / Range;
     }
 }
