@@ -73,9 +73,9 @@ public class PackageWidget : BMRecycler
 	{
 		icon.SetSprite("package_lock");
 		Sequence seq = new Sequence();
-		seq.Append(HOTween.To(myTransform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * 1.2f)));
-		seq.InsertCallback(0.3f, () => icon.SetSprite("package_open"));
-		seq.Append(HOTween.To(myTransform, 0.3f, new TweenParms().Prop("localScale", Vector3.one)));
+		seq.Append(HOTween.To(myTransform, 0.6f, new TweenParms().Prop("localScale", Vector3.one * 1.2f)));
+		seq.InsertCallback(0.6f, () => icon.SetSprite("package_open"));
+		seq.Append(HOTween.To(myTransform, 0.4f, new TweenParms().Prop("localScale", Vector3.one)));
 		seq.Play();
 		return seq;
 	}
