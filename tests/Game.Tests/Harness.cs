@@ -30,6 +30,8 @@ static class Harness
         Clear(typeof(Singleton<LocalizationManager>), "instance");
         Clear(typeof(Singleton<SPT.QuestManager>), "instance");
         Clear(typeof(PriveLio.Context.BMPlatform), "_installed");
+        Clear(typeof(PackageWidget), "OnClickEvent");
+        Clear(typeof(LevelWidget), "OnClickEvent");
     }
 
     static void Clear(Type type, string field) =>

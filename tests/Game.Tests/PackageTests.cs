@@ -1,0 +1,164 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PackageTests
+{
+	const string W = "PackageScene/packageScrollableArea/contentContainer/PackageWidget";
+	const string L = "PackageScene/levelScrollableArea/contentContainer/LevelWidget";
+
+	static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
+	static string Game(int pack, int level) => "{\"currentPackageIndex\":" + pack + ",\"currentLevelIndex\":" + level + "}";
+	static string Clear(int stars) => "{\"isClear\":true,\"starCount\":" + stars + "}";
+
+	/// <summary>A run on a save holding these records (as the play and result code leave them), past the entry popups.</summary>
+	static void Boot(params string[] keyValues)
+	{
+		Harness.FreshSave();
+		AdsFreePopupHandler.PlayCount = 0;
+		for (int i = 0; i < keyValues.Length; i += 2)
+			PlayerPrefs.SetString(keyValues[i], keyValues[i + 1]);
+		Program.Boot();
+		Harness.Play("click OnClickClose", "click OnClickClose");
+	}
+
+	static int Coins() => PriveLio.Wallet.GetItemCount("coin");
+
+	[Fact]
+	public void PacksShowClearedOpenLockedAndComingSoonAndTheSelectedPacksLevelsWithStars()
+	{
+		Boot("record_game", Game(1, 2), "record_pack_0", "{\"isClearPack\":true}", "record_level_1_0", Clear(2));
+		var s = Harness.Play("click OnClickPackage", "show");
+		Assert.Contains(W + "/icon: package_clear", s);
+		Assert.Contains(W + "#1/icon: package_open", s);
+		Assert.Contains(W + "#1/bg: package_bg_select", s);
+		Assert.Contains(W + "#2/icon: package_lock", s);
+		Assert.Contains(W + "#16/title: Coming soon", s);
+		Assert.Contains(L + "/stars1: star_on", s);
+		Assert.Contains(L + "/stars2: star_off", s);
+		Assert.Contains(L + "#2/bg: level_open", s);
+		Assert.Contains(L + "#3/bg: level_lock", s);
+
+		s = Harness.Play("tap " + W, "tap " + W + "#2", "show");
+		Assert.Contains(W + "/bg: package_bg_select", s);
+		Assert.Contains(L + "#9/number: 10", s);
+		Assert.DoesNotContain(L + "#10/", s);
+		Assert.Contains(L + "#3/bg: level_open", s);
+	}
+
+	[Fact]
+	public void TheNavigationNamesTheSelectedPackWhileItIsScrolledOffAnEdge()
+	{
+		Boot("record_game", Game(5, 0));
+		Harness.Play("click OnClickPackage", "hover PackageScene/packageScrollableArea");
+		Assert.Contains("navigation/bottom: Cove", Harness.Play("scroll 1", "show"));
+		Assert.DoesNotContain("navigation/", Harness.Play("scroll -3", "show"));
+		Assert.Contains("navigation/top: Cove", Harness.Play("scroll -20", "show"));
+	}
+
+	[Fact]
+	public void ALevelOpensTheReadyPopupWithCostTitleStarsAndBoostersToToggle()
+	{
+		Boot("record_game", Game(0, 1), "record_level_0_0", Clear(2), "wallet", "{\"coin\":1000,\"highlight\":2}");
+		var s = Harness.Play("click OnClickPackage", "tap " + L + "#2", "tap " + L, "show");
+		Assert.Equal("ReadyPopup", Popups());
+		Assert.Contains("ReadyPopup/costCoin: 50 coins", s);
+		Assert.Contains("ReadyPopup/title: Beach-1", s);
+		var stars = Engine.Roots.Last().GetComponent<ReadyPopupHandler>().transform;
+		Assert.Equal(new[] { true, true, false }, new[] { "stars0", "stars1", "stars2" }.Select(n => stars.Find(n).gameObject.activeSelf));
+		Assert.False(Object.FindObjectOfType<PuddingAnimation>().enabled);
+
+		Assert.Contains("highlight/bg: ready_item_on", Harness.Play("click OnClickItem highlight", "show"));
+		Assert.Contains("highlight/bg: ready_item_off", Harness.Play("click OnClickItem highlight", "show"));
+		Harness.Play("click OnClickItem bomb");
+		Assert.Equal("BoosterPopup", Engine.Roots.Last().name);
+	}
+
+	[Theory]
+	[InlineData("click OnClickPlay", 950, "PlayScene")]
+	[InlineData("click OnClickVideoPlay", 1000, "PlayScene")]
+	[InlineData("click OnClickClose", 1000, "PackageScene")]
+	[InlineData("key Escape", 1000, "PackageScene")]
+	public void TheReadyPopupPlaysByPayingOrByVideoOrClosesWithoutPlaying(string command, int coins, string scene)
+	{
+		Boot();
+		var s = Harness.Play("click OnClickPackage", "tap " + L, command, "show");
+		Assert.StartsWith("== " + scene, s);
+		Assert.Equal("", Popups());
+		Assert.Equal(coins, Coins());
+	}
+
+	[Fact]
+	public void WithTooFewCoinsPlayOpensTheStoreAndTheVideoButtonBounces()
+	{
+		Boot("wallet", "{\"coin\":10}");
+		Harness.Play("click OnClickPackage", "tap " + L);
+		var bounce = Object.FindObjectOfType<PuddingAnimation>();
+		Assert.True(bounce.enabled);
+		Vector3 a = bounce.transform.localScale;
+		Harness.Play("wait 0.3");
+		Assert.NotEqual(a, bounce.transform.localScale);
+
+		Harness.Play("click OnClickPlay");
+		Assert.Equal("ReadyPopup,StorePopup", Popups());
+		Assert.Equal(10, Coins());
+	}
+
+	[Fact]
+	public void AfterAClearedLevelTheStarsFillAndTheNextLevelIsOffered()
+	{
+		Boot("record_game", Game(0, 2), "record_level_0_1", Clear(2));
+		var s = Harness.Play("scene PackageScene LEVELCLEAR", "show");
+		Assert.Contains(L + "#1/stars1: star_off", s);
+		s = Harness.Play("wait 1.5", "show");
+		Assert.Contains(L + "#1/stars1: star_on", s);
+		Assert.Contains("ReadyPopup/title: Beach-3", s);
+		Assert.True(DataContainer<Data.Root>.Data.packs[0].levels[1].record.isClearAnimation);
+	}
+
+	[Theory]
+	[InlineData("click OnClickOpen|wait 1|click OnClickClaim", 1500)]
+	[InlineData("click OnClickOpen|wait 1|click OnClickVideo", 2500)]
+	[InlineData("key Escape", 1500)]
+	public void APackClearPaysItsRewardAndTheNextPackUnlocks(string commands, int coins)
+	{
+		Boot("record_game", Game(1, 0), "record_level_0_9", Clear(3));
+		Harness.Play("popup PackageClearPopup 0 9");
+		Harness.Play(commands.Split('|'));
+		Harness.Play("wait 1");
+		Assert.Equal("", Popups());
+		Assert.Equal(coins, Coins());
+		Assert.True(DataContainer<Data.Root>.Data.packs[0].record.isClearPack);
+
+		Assert.Contains(W + "#1/icon: package_lock", Harness.Play("scene PackageScene PACKCLEAR", "show"));
+		var s = Harness.Play("wait 1.5", "show");
+		Assert.Contains(W + "#1/icon: package_open", s);
+		Assert.Contains(W + "#1/bg: package_bg_select", s);
+		Assert.Contains("ReadyPopup/title: Harbor-1", s);
+	}
+
+	[Fact]
+	public void CloseAndBackReturnToTheMainScreen()
+	{
+		Boot();
+		Assert.StartsWith("== MainScene", Harness.Play("click OnClickPackage", "click OnClickClose", "show"));
+		Assert.StartsWith("== MainScene", Harness.Play("click OnClickPackage", "key Escape", "show"));
+	}
+
+	[Fact]
+	public void TheAdsFreeOfferComesAfterFivePlaysAndADeclinedPurchaseLeavesItOpen()
+	{
+		Boot("record_game", Game(0, 2), "record_level_0_1", Clear(2));
+		AdsFreePopupHandler.PlayCount = 4;
+		Harness.Play("scene PackageScene LEVELCLEAR", "wait 1.5");
+		Assert.Equal("ReadyPopup", Popups());
+
+		AdsFreePopupHandler.PlayCount = 5;
+		Harness.Play("scene PackageScene LEVELCLEAR", "wait 1.5", "click OnClickBuy");
+		Assert.Equal("AdsFreePopup", Popups());
+		Assert.False(Scene.IsLocked);
+		Harness.Play("click OnClickClose");
+		Assert.Equal("ReadyPopup", Popups());
+		Assert.False(AdsFreePopupHandler.CanShowAdsFreePopup());
+	}
+}
