@@ -147,12 +147,13 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
 	private void Init()
 	{
-		// Tiles are reset before they are destroyed. Cards are not destroyed here, and the lists
-		// that track them are only cleared.
+		// Tiles are reset before they are destroyed, and so are the cards on them.
 		for (int i=0; i<tileList.Count; ++i) {
 			tileList[i].Init();
 			Destroy(tileList[i].gameObject);
 		}
+		for (int i=0; i<cardList.Count; ++i)
+			Destroy(cardList[i].gameObject);
 
 		tileList.Clear();
 		notFindBottomCardList.Clear();
@@ -570,7 +571,10 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 				if ((int)bottomIndex.x == (int)card.GetIndex().x
 					&& (int)bottomIndex.y == (int)card.GetIndex().y
 					&& (int)bottomIndex.z == (int)card.GetIndex().z)
+				{
 					notFindBottomCardList[i].AddBottomCard(card);
+					card.AddTopCard(notFindBottomCardList[i]);
+				}
 				if (notFindBottomCardList[i].GetBottomCardCount() == cardList.Length)
 				{
 					notFindBottomCardList.RemoveAt(i);
@@ -600,6 +604,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 				if (find >= 0)
 				{
 					card.AddBottomCard(cardList[find]);
+					cardList[find].AddTopCard(card);
 				}
 				else
 				{

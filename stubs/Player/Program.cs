@@ -130,7 +130,12 @@ public static class Program
         var parts = path.Split('/');
         var g = VisibleRoots().LastOrDefault(r => r.name == parts[0]);
         for (int i = 1; g != null && i < parts.Length; i++)
-            g = Children(g).Where(c => c.name == parts[i]).Select(c => c.obj).FirstOrDefault();
+        {
+            // A name may hold '/' itself (the editor's tiles are named "x/y").
+            string name = parts[i];
+            while (!Children(g).Any(c => c.name == name) && i + 1 < parts.Length) name += "/" + parts[++i];
+            g = Children(g).Where(c => c.name == name).Select(c => c.obj).FirstOrDefault();
+        }
         if (g == null) throw new ArgumentException("nothing at " + path);
         return g;
     }

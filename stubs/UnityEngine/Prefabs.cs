@@ -34,7 +34,8 @@ namespace UnityEngine
         /// What the scene and prefab files add beyond the blank placeholders, one line each:
         /// "Class.field" gives an array's length or its elements' names (or a single object's name);
         /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
-        /// class it holds when that class has another name.
+        /// class it holds when that class has another name; a GameObject field naming a class points
+        /// at that prefab; "Class/" names the buttons the scene file holds as the object's children.
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
@@ -59,6 +60,9 @@ namespace UnityEngine
             ["itemUsePopup"] = "ItemUseEffect",
             ["LevelClear"] = "LevelClearEffect",
             ["Quest"] = "QuestWidget",
+            ["EditorSceneHandler.prefabTile"] = "EPrefab.Tile",
+            ["EditorSceneHandler.prefabCard"] = "EPrefab.Card",
+            ["EditorSceneHandler/"] = "BASE,BARRIER,RANDOM,MOVE,LINK1,LINK2,MULTIBARRIER,CURTAIN",
         };
 
         static List<Type> componentTypes;
@@ -88,6 +92,8 @@ namespace UnityEngine
                 var root = new GameObject(name);
                 var type = FindType(name);
                 if (type != null) Fill(root.AddComponent(type), new List<Component>());
+                if (type != null && Table.TryGetValue(type.Name + "/", out var buttons))
+                    foreach (var button in buttons.Split(',')) new GameObject(button).transform.SetParent(root.transform, false);
                 return root;
             }
             finally
@@ -129,6 +135,8 @@ namespace UnityEngine
                     for (int i = 0; i < names.Length; i++) array.SetValue(Make(t.GetElementType(), names[i], c.gameObject, chain), i);
                     f.SetValue(c, array);
                 }
+                else if (t == typeof(GameObject) && spec != null && FindType(spec) != null && f.GetValue(c) == null)
+                    f.SetValue(c, Resources.Load<GameObject>(spec));
                 else if (IsEngineObject(t) && f.GetValue(c) == null)
                     f.SetValue(c, Make(t, spec ?? f.Name, c.gameObject, chain));
             }
