@@ -6,12 +6,13 @@ public class BaseCardAbility : ICardAbility
 {
 	public override void UpdateCard(Card _card)
 	{
-		for (int i = 0; i < _card.GetBottomCardCount(); i++)
+		CardHandler cardHandler = SingletonMonoBehaviour<CardHandler>.Instance;
+		foreach (Card bottomCard in _card.GetBottomCards())
 		{
-			_card.GetBottomCard(i).RemoveTopCard(_card);
-			if (_card.GetBottomCard(i).GetTopCardCount() <= 0)
-				SingletonMonoBehaviour<CardHandler>.Instance.willbeVisibleCards.Add(_card.GetBottomCard(i));
+			bottomCard.RemoveTopCard(_card);
+			if (bottomCard.GetTopCardCount() <= 0)
+				cardHandler.willbeVisibleCards.Add(bottomCard);
 		}
-		SingletonMonoBehaviour<CardHandler>.Instance.ChangeChanceCard();
+		cardHandler.ChangeChanceCard();
 	}
 }

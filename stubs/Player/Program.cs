@@ -122,6 +122,9 @@ public static class Program
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
         if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
+        if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
+        if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 
