@@ -153,6 +153,9 @@ public class EditorTests : IDisposable
     public void PlayGameOpensThePlaySceneWithTheLevel()
     {
         Stack();
-        Assert.Contains("== PlayScene", Harness.Play("click OnClickSaveLevel", "click OnClickPlayGame", "show"));
+        var shown = Harness.Play("click OnClickSaveLevel", "click OnClickPlayGame", "wait 3", "show");
+        Assert.Contains("== PlayScene", shown);
+        Assert.Contains("CardHandler/Card#2/img_card", shown);
+        Assert.DoesNotContain("CardHandler/Card#3", shown);
     }
 }
