@@ -127,6 +127,9 @@ public static class Program
         if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
         var toggle = g.GetComponent<tk2dUIToggleButton>();
         if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
+        // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
+        if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
+        if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 
@@ -135,7 +138,12 @@ public static class Program
         var parts = path.Split('/');
         var g = VisibleRoots().LastOrDefault(r => r.name == parts[0]);
         for (int i = 1; g != null && i < parts.Length; i++)
-            g = Children(g).Where(c => c.name == parts[i]).Select(c => c.obj).FirstOrDefault();
+        {
+            // A name may hold '/' itself (the editor's tiles are named "x/y").
+            string name = parts[i];
+            while (!Children(g).Any(c => c.name == name) && i + 1 < parts.Length) name += "/" + parts[++i];
+            g = Children(g).Where(c => c.name == name).Select(c => c.obj).FirstOrDefault();
+        }
         if (g == null) throw new ArgumentException("nothing at " + path);
         return g;
     }
