@@ -121,7 +121,7 @@ public static class Program
         var text = g.GetComponent<TextMeshPro>();
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
-        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName + (sprite.color.a < 1f ? " (alpha " + sprite.color.a + ")" : ""));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 

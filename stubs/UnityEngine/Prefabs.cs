@@ -51,7 +51,7 @@ namespace UnityEngine
             ["SettingPopupHandler.sfx"] = "1",
             ["SettingPopupHandler.bgm"] = "1",
             ["StorePopupHandler.arrows"] = "2",
-            ["StorePopupHandler.items"] = "beginnersluck,5000coins,10000coins,27500coins,60000coins,132000coins,340000coins,adsfree,video",
+            ["StorePopupHandler.items"] = "beginnersluck,27500coins,5000coins,10000coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
             ["HowToPlayPopupHandler.arrows"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",

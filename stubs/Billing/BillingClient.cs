@@ -1,0 +1,32 @@
+// Stand-in for the store's billing service (in-app purchases, restore, the game's store page).
+// Every purchase answers unpaid (cancelled) unless a test's own call sets AnswersPaid; restore
+// gives back only the products paid for through this stand-in in this run, so none by default.
+using System;
+using System.Collections.Generic;
+
+namespace Billing
+{
+    public static class BillingClient
+    {
+        /// <summary>False: every purchase is cancelled. Only a test sets it, for its own purchases.</summary>
+        public static bool AnswersPaid;
+
+        /// <summary>Every product asked for, paid or not, in order.</summary>
+        public static readonly List<string> Asked = new List<string>();
+        /// <summary>The products paid for (what a restore gives back).</summary>
+        public static readonly List<string> Paid = new List<string>();
+        /// <summary>Each opening of the game's store page: "review" or "page".</summary>
+        public static readonly List<string> PagesOpened = new List<string>();
+
+        public static void Purchase(string productId, Action<bool> onDone)
+        {
+            Asked.Add(productId);
+            if (AnswersPaid) Paid.Add(productId);
+            onDone(AnswersPaid);
+        }
+
+        public static void Restore(Action<string[]> onDone) => onDone(Paid.ToArray());
+
+        public static void OpenStorePage(bool review) => PagesOpened.Add(review ? "review" : "page");
+    }
+}
