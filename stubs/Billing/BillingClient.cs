@@ -1,6 +1,7 @@
 // Stand-in for the store's billing service (in-app purchases, restore, the game's store page).
 // Every purchase answers unpaid (cancelled) unless a test's own call sets AnswersPaid; restore
 // gives back only the products paid for through this stand-in in this run, so none by default.
+// It logs what it is asked.
 using System;
 using System.Collections.Generic;
 
@@ -22,10 +23,15 @@ namespace Billing
         {
             Asked.Add(productId);
             if (AnswersPaid) Paid.Add(productId);
+            UnityEngine.Debug.Log("billing: " + productId + (AnswersPaid ? " paid" : " unpaid (cancelled)"));
             onDone(AnswersPaid);
         }
 
-        public static void Restore(Action<string[]> onDone) => onDone(Paid.ToArray());
+        public static void Restore(Action<string[]> onDone)
+        {
+            UnityEngine.Debug.Log("billing: restore finds " + Paid.Count);
+            onDone(Paid.ToArray());
+        }
 
         public static void OpenStorePage(bool review) => PagesOpened.Add(review ? "review" : "page");
     }

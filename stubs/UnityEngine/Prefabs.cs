@@ -34,7 +34,9 @@ namespace UnityEngine
         /// What the scene and prefab files add beyond the blank placeholders, one line each:
         /// "Class.field" gives an array's length or its elements' names (or a single object's name);
         /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
-        /// class it holds when that class has another name.
+        /// class it holds when that class has another name; "Class.field+" gives a component that
+        /// field's placeholder object carries (a button's image); "Prefab/" names the children a
+        /// prefab holds that no field names (its buttons).
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
@@ -53,6 +55,11 @@ namespace UnityEngine
             ["StorePopupHandler.arrows"] = "2",
             ["StorePopupHandler.items"] = "beginnersluck,27500coins,5000coins,10000coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
+            ["MainSceneHandler.btnFirstOfferSale+"] = "tk2dSprite",
+            ["MainSceneHandler.btnWeekendSale+"] = "tk2dSprite",
+            ["PackageSceneHandler.btnFirstOfferSale+"] = "tk2dSprite",
+            ["PackageSceneHandler.btnWeekendSale+"] = "tk2dSprite",
+            ["WeekendSalePopup/"] = "weekendpack,captainspocket",
             ["HowToPlayPopupHandler.arrows"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",
             ["CustomStretcher.playTexture"] = "1",
@@ -88,6 +95,8 @@ namespace UnityEngine
                 var root = new GameObject(name);
                 var type = FindType(name);
                 if (type != null) Fill(root.AddComponent(type), new List<Component>());
+                if (Table.TryGetValue(name + "/", out var children))
+                    foreach (var child in children.Split(',')) new GameObject(child).transform.SetParent(root.transform, false);
                 return root;
             }
             finally
@@ -130,7 +139,10 @@ namespace UnityEngine
                     f.SetValue(c, array);
                 }
                 else if (IsEngineObject(t) && f.GetValue(c) == null)
+                {
                     f.SetValue(c, Make(t, spec ?? f.Name, c.gameObject, chain));
+                    if (Table.TryGetValue(key + "+", out var part) && f.GetValue(c) is GameObject placed) placed.AddComponent(FindType(part));
+                }
             }
             chain.Remove(c);
         }
