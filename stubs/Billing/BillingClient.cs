@@ -33,6 +33,10 @@ namespace Billing
             onDone(Paid.ToArray());
         }
 
-        public static void OpenStorePage(bool review) => PagesOpened.Add(review ? "review" : "page");
+        public static void OpenStorePage(bool review)
+        {
+            PagesOpened.Add(review ? "review" : "page");
+            UnityEngine.Debug.Log("billing: store page opened (" + PagesOpened[PagesOpened.Count - 1] + ")");
+        }
     }
 }
