@@ -200,7 +200,7 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd
         string itemKeyname = _item.name;
         ShopItem item = PriveLio.Context.UncleBill.GetShopItemByID(itemKeyname);
         // If the item is missing, item is null when it reaches ProcessBuyItem.
-        Debugger.Assert(item != null, "shopitem not found : itemKeyname");
+        Debugger.Assert(item != null, "shopitem not found : " + itemKeyname);
 
         // The buyer's state is read before the purchase, so after success the code can tell
         // whether this was the first paid purchase.

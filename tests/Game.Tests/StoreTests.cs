@@ -14,6 +14,7 @@ public class StoreTests
     static void Run(Action save = null)
     {
         FirstOfferPopupHandler.DidShowPopup = false;
+        FirstOfferPopupHandler.LevelClearCount = 0;
         typeof(WeekendSalePopupHandler).GetField("didShowPopup", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         PlayerPrefs.SetInt("UPDATE_KEY", 19);
         PlayerPrefs.SetString("TODAY_DAILY", DateTime.Now.ToString("yyyy-MM-dd 00:00:00"));
@@ -48,6 +49,9 @@ public class StoreTests
         Fresh();
         Harness.Play("click OnClickStore", "click OnClickBuy 60000coins", "click OnClickBuy adsfree");
         Assert.Equal(new[] { "shop.60000coins", "shop.adsfree" }, BillingClient.Asked.TakeLast(2));
+        int asked = BillingClient.Asked.Count;
+        Harness.Play("click OnClickBuy video");
+        Assert.Equal(asked, BillingClient.Asked.Count);
         Assert.Equal(1000, Wallet.GetItemCount("coin"));
         Assert.False(PriveLio.Store.UncleBill.IsRich);
         Assert.False(Scene.IsLocked);
@@ -100,6 +104,20 @@ public class StoreTests
         Assert.DoesNotContain("btnFirstOfferSale", Harness.Play("show"));
         Run(() => PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, DateTime.Now.AddDays(-8).ToString()));
         Assert.Equal("FirstOfferPopup", Popups());
+    }
+
+    [Fact]
+    public void FirstOfferChanceComesOnceAfterAClearFromPackFourLevelThirteen()
+    {
+        Fresh();
+        var record = DataContainer<Data.Root>.Data.gameData.record;
+        record.currentPackageIndex = 3;
+        record.currentLevelIndex = 12;
+        Assert.False(FirstOfferPopupHandler.CanShowPopupForChance());
+        FirstOfferPopupHandler.LevelClearCount = 1;
+        Assert.False(FirstOfferPopupHandler.CanShowFirstOfferPopupInStorePopup());
+        Assert.True(FirstOfferPopupHandler.CanShowPopupForChance());
+        Assert.False(FirstOfferPopupHandler.CanShowPopup());
     }
 
     [Fact]
