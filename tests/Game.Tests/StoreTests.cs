@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using Billing;
 using PriveLio;
 using UnityEngine;
@@ -10,12 +9,9 @@ public class StoreTests
 {
     static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
 
-    /// <summary>A new run on the main screen past the update and daily popups; the offers' once-a-run flags are down.</summary>
+    /// <summary>A new run on the main screen past the update and daily popups.</summary>
     static void Run(Action save = null)
     {
-        FirstOfferPopupHandler.DidShowPopup = false;
-        FirstOfferPopupHandler.LevelClearCount = 0;
-        typeof(WeekendSalePopupHandler).GetField("didShowPopup", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
         PlayerPrefs.SetInt("UPDATE_KEY", 19);
         PlayerPrefs.SetString("TODAY_DAILY", DateTime.Now.ToString("yyyy-MM-dd 00:00:00"));
         save?.Invoke();
@@ -71,8 +67,8 @@ public class StoreTests
     {
         Fresh();
         Assert.Contains("arrows0:  (alpha 0.5)", Harness.Play("click OnClickStore", "hover StorePopup/scrollableArea", "show"));
-        Assert.DoesNotContain("alpha", Harness.Play("scroll -0.5", "show"));
-        Assert.Contains("arrows1:  (alpha 0.5)", Harness.Play("scroll -1", "show"));
+        Assert.DoesNotContain("alpha", Harness.Play("scroll -13.5", "show"));
+        Assert.Contains("arrows1:  (alpha 0.5)", Harness.Play("scroll -20", "show"));
     }
 
     [Fact]
