@@ -123,7 +123,7 @@ public static class Program
         var text = g.GetComponent<TextMeshPro>();
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
-        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName + (sprite.color.a < 1f ? " (alpha " + sprite.color.a + ")" : ""));
         if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
         var toggle = g.GetComponent<tk2dUIToggleButton>();
         if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));

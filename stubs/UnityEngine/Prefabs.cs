@@ -35,7 +35,8 @@ namespace UnityEngine
         /// "Class.field" gives an array's length or its elements' names (or a single object's name);
         /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
         /// class it holds when that class has another name; a GameObject field naming a class points
-        /// at that prefab; "Class/" names the buttons the scene file holds as the object's children.
+        /// at that prefab; "Prefab/" names the children a prefab
+        /// holds that no field names (its buttons).
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
@@ -53,8 +54,9 @@ namespace UnityEngine
             ["SettingPopupHandler.sfx"] = "1",
             ["SettingPopupHandler.bgm"] = "1",
             ["StorePopupHandler.arrows"] = "2",
-            ["StorePopupHandler.items"] = "beginnersluck,5000coins,10000coins,27500coins,60000coins,132000coins,340000coins,adsfree,video",
+            ["StorePopupHandler.items"] = "beginnersluck,27500coins,5000coins,10000coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
+            ["WeekendSalePopup/"] = "weekendpack,captainspocket",
             ["HowToPlayPopupHandler.arrows"] = "2",
             ["tk2dUIScrollPage.pages"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",
@@ -64,7 +66,7 @@ namespace UnityEngine
             ["Quest"] = "QuestWidget",
             ["EditorSceneHandler.prefabTile"] = "EPrefab.Tile",
             ["EditorSceneHandler.prefabCard"] = "EPrefab.Card",
-            ["EditorSceneHandler/"] = "BASE,BARRIER,RANDOM,MOVE,LINK1,LINK2,MULTIBARRIER,CURTAIN",
+            ["EditorScene/"] = "BASE,BARRIER,RANDOM,MOVE,LINK1,LINK2,MULTIBARRIER,CURTAIN",
         };
 
         static List<Type> componentTypes;
@@ -94,8 +96,8 @@ namespace UnityEngine
                 var root = new GameObject(name);
                 var type = FindType(name);
                 if (type != null) Fill(root.AddComponent(type), new List<Component>());
-                if (type != null && Table.TryGetValue(type.Name + "/", out var buttons))
-                    foreach (var button in buttons.Split(',')) new GameObject(button).transform.SetParent(root.transform, false);
+                if (Table.TryGetValue(name + "/", out var children))
+                    foreach (var child in children.Split(',')) new GameObject(child).transform.SetParent(root.transform, false);
                 return root;
             }
             finally

@@ -32,6 +32,9 @@ static class Harness
         Clear(typeof(PriveLio.Context.BMPlatform), "_installed");
         Clear(typeof(PackageWidget), "OnClickEvent");
         Clear(typeof(LevelWidget), "OnClickEvent");
+        Clear(typeof(WeekendSalePopupHandler), "didShowPopup");
+        FirstOfferPopupHandler.DidShowPopup = false;
+        FirstOfferPopupHandler.LevelClearCount = 0;
     }
 
     static void Clear(Type type, string field) =>

@@ -100,7 +100,7 @@ public class PackageTests
 		Assert.NotEqual(a, bounce.transform.localScale);
 
 		Harness.Play("click OnClickPlay");
-		Assert.Equal("ReadyPopup,StorePopup", Popups());
+		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Popups());
 		Assert.Equal(10, Coins());
 	}
 
