@@ -138,6 +138,7 @@ public partial class CardHandler : SingletonMonoBehaviour<CardHandler>
 		if (isRemove)
 			visibleCardList.Remove(card);
 
+		KeepForUndo(card);
 		card.UpdateCard();
 	}
 
