@@ -75,6 +75,18 @@ public partial class CardHandler
 		ChangeChanceCard();
 	}
 
+	/// <summary>A linked card leaves with its partner (the crab has flown off with the net).</summary>
+	private void RemoveLinkCard(Card card)
+	{
+		Card link = card.linkCard;
+		if (link == null || !cardList.Contains(link))
+			return;
+
+		visibleCardList.Remove(link);
+		cardList.Remove(link);
+		BMPool.Abandon(link.gameObject);
+	}
+
 	/// <summary>The face-up playable cards turn over, column by column, to new random faces.</summary>
 	public void UseWaveItem()
 	{

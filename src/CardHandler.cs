@@ -148,6 +148,7 @@ public partial class CardHandler : SingletonMonoBehaviour<CardHandler>
 		if (!isRemove)
 			return;
 
+		RemoveLinkCard(card);
 		visibleCardList.Remove(card);
 		if (cardList.Remove(card))
 			BMPool.Abandon(card.gameObject);
