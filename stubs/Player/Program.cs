@@ -124,8 +124,9 @@ public static class Program
         if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
         // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
         if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
-        // A card's moss layer (while its moss shows), net, crab, ink or bomb, and a highlight marker (nothing drawn but itself).
-        if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtainInk" or "bomb" or "CardHint")) output.WriteLine(path + ": (on)");
+        // On a card: a moss layer (while its moss shows), the net, crab, curtain, ink or bomb; and a highlight marker.
+        bool onCard = g.transform.parent != null && g.transform.parent.GetComponent<Card>() != null;
+        if (text == null && sprite == null && g.transform.childCount == 0 && (onCard && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtain" or "curtainInk" or "bomb") || g.name == "CardHint")) output.WriteLine(path + ": (on)");
         if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
