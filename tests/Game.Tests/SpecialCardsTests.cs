@@ -149,7 +149,11 @@ public class SpecialCardsTests
     {
         Enter(8, "joker highlight", "click OnClickItem highlight", "click OnClickItem bomb", "click OnClickBuy");
         Card bomb = Ability(Card.CARD_ABILITY.BOMB);
-        Assert.All(CardHandler.Instance.VisibleCardList.Where(c => DeckHandler.Instance.CanCollectCard(c)), c => Assert.True(c.IsHintCard));
+        Card first = CardHandler.Instance.VisibleCardList[0];
+        DeckHandler.Instance.CurrentDeck.ChangeCardInfo('h', first.CardNumber % 13 + 1);
+        Object.FindObjectOfType<CardHintHandler>().UpdateHint();
+        Assert.True(first.IsHintCard);
+        Assert.Contains("cardHintHandler/CardHint: (on)", Harness.Play("show"));
         Assert.Equal(0, Wallet.GetItemCount("highlight") + Wallet.GetItemCount("bomb"));
 
         Joker();
