@@ -129,6 +129,9 @@ public static class Program
         if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
         // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
         if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
+        // On a card: a moss layer (while its moss shows), the net, crab, curtain, ink or bomb; and a highlight marker.
+        bool onCard = g.transform.parent != null && g.transform.parent.GetComponent<Card>() != null;
+        if (text == null && sprite == null && g.transform.childCount == 0 && (onCard && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtain" or "curtainInk" or "bomb") || g.name == "CardHint")) output.WriteLine(path + ": (on)");
         if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
