@@ -32,7 +32,8 @@ namespace UnityEngine
     {
         /// <summary>
         /// What the scene and prefab files add beyond the blank placeholders, one line each:
-        /// "Class.field" gives an array's length or its elements' names (or a single object's name);
+        /// "Class.field" gives an array's length or its elements' names (or a single object's name, as
+        /// "parent/child/name+Type" for a placeholder under blank parents carrying an extra component);
         /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
         /// class it holds when that class has another name.
         /// </summary>
@@ -59,6 +60,17 @@ namespace UnityEngine
             ["itemUsePopup"] = "ItemUseEffect",
             ["LevelClear"] = "LevelClearEffect",
             ["Quest"] = "QuestWidget",
+            ["CardHint"] = "tk2dSprite",
+            ["TutorialHandler.contents"] = "root/contents",
+            ["TutorialHandler.desc"] = "root/contents/desc",
+            ["TutorialHandler.btnOK"] = "root/contents/btnOK+tk2dSprite",
+            ["TutorialHandler.btnSkip"] = "root/contents/btnSkip+tk2dSprite",
+            ["TutorialHandler.undoText"] = "root/undoText",
+            ["TutorialHandler.btnUndoOK"] = "root/btnUndoOK+tk2dSprite",
+            ["TutorialHandler.bg"] = "bg+tk2dSprite",
+            ["TutorialHandler.mask"] = "mask+tk2dSprite",
+            ["TutorialHandler.deckMask"] = "deckMask+tk2dSprite",
+            ["TutorialHandler.tapTextbox"] = "tapTextbox+tk2dSprite",
         };
 
         static List<Type> componentTypes;
@@ -143,8 +155,22 @@ namespace UnityEngine
                 // prefab's child would point back at its parent.
                 var owner = chain.LastOrDefault(o => t.IsInstanceOfType(o));
                 if (owner != null && t != typeof(Transform)) return owner;
-                var g = new GameObject(name);
+                // "a/b/name+Type": the placeholder sits under the children a/b (blank, made once) and
+                // carries an extra component Type, as the prefab's hierarchy would have it.
+                var parts = name.Split('+');
+                var path = parts[0].Split('/');
+                GameObject Child(GameObject of, string n) => of.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.name == n);
+                for (int i = 0; i < path.Length - 1; i++)
+                {
+                    var child = Child(parent, path[i]);
+                    if (child == null) (child = new GameObject(path[i])).transform.SetParent(parent.transform, false);
+                    parent = child;
+                }
+                var made = path.Length > 1 && t == typeof(GameObject) ? Child(parent, path[^1]) : null;
+                if (made != null) return made;
+                var g = new GameObject(path[^1]);
                 g.transform.SetParent(parent.transform, false);
+                if (parts.Length > 1) g.AddComponent(FindType(parts[1]));
                 if (t == typeof(GameObject)) return g;
                 if (t == typeof(Transform)) return g.transform;
                 var comp = t.IsAbstract ? null : g.AddComponent(t);
