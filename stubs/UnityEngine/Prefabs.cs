@@ -67,10 +67,10 @@ namespace UnityEngine
             ["TutorialHandler.btnSkip"] = "root/contents/btnSkip+tk2dSprite",
             ["TutorialHandler.undoText"] = "root/undoText",
             ["TutorialHandler.btnUndoOK"] = "root/btnUndoOK+tk2dSprite",
-            ["TutorialHandler.bg"] = "bg+tk2dSprite",
-            ["TutorialHandler.mask"] = "mask+tk2dSprite",
-            ["TutorialHandler.deckMask"] = "deckMask+tk2dSprite",
-            ["TutorialHandler.tapTextbox"] = "tapTextbox+tk2dSprite",
+            ["TutorialHandler.bg"] = "root/bg+tk2dSprite",
+            ["TutorialHandler.mask"] = "root/mask+tk2dSprite",
+            ["TutorialHandler.deckMask"] = "root/deckMask+tk2dSprite",
+            ["TutorialHandler.tapTextbox"] = "root/tapTextbox+tk2dSprite",
         };
 
         static List<Type> componentTypes;
