@@ -71,6 +71,7 @@ namespace UnityEngine
             ["TutorialHandler.mask"] = "root/mask+tk2dSprite",
             ["TutorialHandler.deckMask"] = "root/deckMask+tk2dSprite",
             ["TutorialHandler.tapTextbox"] = "root/tapTextbox+tk2dSprite",
+            ["ReadyPopupHandler.tutorial"] = "tutorial+tk2dSprite",
         };
 
         static List<Type> componentTypes;
