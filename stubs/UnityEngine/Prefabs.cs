@@ -60,7 +60,6 @@ namespace UnityEngine
             ["itemUsePopup"] = "ItemUseEffect",
             ["LevelClear"] = "LevelClearEffect",
             ["Quest"] = "QuestWidget",
-            ["CardHint"] = "tk2dSprite",
             ["TutorialHandler.contents"] = "root/contents",
             ["TutorialHandler.desc"] = "root/contents/desc",
             ["TutorialHandler.btnOK"] = "root/contents/btnOK+tk2dSprite",
