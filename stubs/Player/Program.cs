@@ -58,6 +58,8 @@ public static class Program
             case "show": Show(); return;
             case "wait": Run(float.Parse(a[0], CultureInfo.InvariantCulture)); return;
             case "quit": Application.Quit(); return;
+            case "scene": Scene.ChangeTo(a[0], a.Length > 1 ? Enum.Parse(typeof(Scene).Assembly.GetType(a[0] + "Handler+STATE"), a[1]) : null); break;
+            case "popup": Scene.ShowPopup(a[0], a.Length > 2 ? DataContainer<Data.Root>.Data.packs[int.Parse(a[1])].levels[int.Parse(a[2])] : null); break;
             case "click": Click(a[0], a.Length > 1 ? a[1] : null); break;
             case "tap": Tap(Find(string.Join(" ", a)), 0); break;
             case "rtap": Tap(Find(string.Join(" ", a)), 1); break;
@@ -121,7 +123,10 @@ public static class Program
         var text = g.GetComponent<TextMeshPro>();
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
-        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName + (sprite.color.a < 1f ? " (alpha " + sprite.color.a + ")" : ""));
+        if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
+        var toggle = g.GetComponent<tk2dUIToggleButton>();
+        if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
         // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
         if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
         // A card's moss layer (while its moss shows), net, crab, ink or bomb, and a highlight marker (nothing drawn but itself).
@@ -135,7 +140,12 @@ public static class Program
         var parts = path.Split('/');
         var g = VisibleRoots().LastOrDefault(r => r.name == parts[0]);
         for (int i = 1; g != null && i < parts.Length; i++)
-            g = Children(g).Where(c => c.name == parts[i]).Select(c => c.obj).FirstOrDefault();
+        {
+            // A name may hold '/' itself (the editor's tiles are named "x/y").
+            string name = parts[i];
+            while (!Children(g).Any(c => c.name == name) && i + 1 < parts.Length) name += "/" + parts[++i];
+            g = Children(g).Where(c => c.name == name).Select(c => c.obj).FirstOrDefault();
+        }
         if (g == null) throw new ArgumentException("nothing at " + path);
         return g;
     }

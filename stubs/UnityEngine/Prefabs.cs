@@ -35,7 +35,9 @@ namespace UnityEngine
         /// "Class.field" gives an array's length or its elements' names (or a single object's name, as
         /// "parent/child/name+Type" for a placeholder under blank parents carrying an extra component);
         /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
-        /// class it holds when that class has another name.
+        /// class it holds when that class has another name; a GameObject field naming a class points
+        /// at that prefab; "Prefab/" names the children a prefab
+        /// holds that no field names (its buttons).
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
@@ -46,15 +48,18 @@ namespace UnityEngine
             ["ReadyPopupHandler.stars"] = "3",
             ["ReadyPopupHandler.hightlightItem"] = "highlight",
             ["ReadyPopupHandler.bombItem"] = "bomb",
+            ["LevelWidget.stars"] = "3",
             ["PlaySceneHandler.btnItems"] = "2",
             ["ComboHandler.combos"] = "5",
             ["SettingPopupHandler.settings"] = "2",
             ["SettingPopupHandler.sfx"] = "1",
             ["SettingPopupHandler.bgm"] = "1",
             ["StorePopupHandler.arrows"] = "2",
-            ["StorePopupHandler.items"] = "beginnersluck,5000coins,10000coins,27500coins,60000coins,132000coins,340000coins,adsfree,video",
+            ["StorePopupHandler.items"] = "beginnersluck,27500coins,5000coins,10000coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
+            ["WeekendSalePopup/"] = "weekendpack,captainspocket",
             ["HowToPlayPopupHandler.arrows"] = "2",
+            ["tk2dUIScrollPage.pages"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",
             ["CustomStretcher.playTexture"] = "1",
             ["itemUsePopup"] = "ItemUseEffect",
@@ -71,6 +76,9 @@ namespace UnityEngine
             ["TutorialHandler.deckMask"] = "root/deckMask+tk2dSprite",
             ["TutorialHandler.tapTextbox"] = "root/tapTextbox+tk2dSprite",
             ["ReadyPopupHandler.tutorial"] = "tutorial+tk2dSprite",
+            ["EditorSceneHandler.prefabTile"] = "EPrefab.Tile",
+            ["EditorSceneHandler.prefabCard"] = "EPrefab.Card",
+            ["EditorScene/"] = "BASE,BARRIER,RANDOM,MOVE,LINK1,LINK2,MULTIBARRIER,CURTAIN",
         };
 
         static List<Type> componentTypes;
@@ -100,6 +108,8 @@ namespace UnityEngine
                 var root = new GameObject(name);
                 var type = FindType(name);
                 if (type != null) Fill(root.AddComponent(type), new List<Component>());
+                if (Table.TryGetValue(name + "/", out var children))
+                    foreach (var child in children.Split(',')) new GameObject(child).transform.SetParent(root.transform, false);
                 return root;
             }
             finally
@@ -141,6 +151,8 @@ namespace UnityEngine
                     for (int i = 0; i < names.Length; i++) array.SetValue(Make(t.GetElementType(), names[i], c.gameObject, chain), i);
                     f.SetValue(c, array);
                 }
+                else if (t == typeof(GameObject) && spec != null && FindType(spec) != null && f.GetValue(c) == null)
+                    f.SetValue(c, Resources.Load<GameObject>(spec));
                 else if (IsEngineObject(t) && f.GetValue(c) == null)
                     f.SetValue(c, Make(t, spec ?? f.Name, c.gameObject, chain));
             }
