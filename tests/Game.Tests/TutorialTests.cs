@@ -126,6 +126,22 @@ public class TutorialTests
     }
 
     [Fact]
+    public void FirstUndoLessonFollowsAMissedDrawAndEndsWithThePaidUndo()
+    {
+        Start(0, 2);
+        var card = CardHandler.Instance.VisibleCardList.First(c => c.CardNumber > 0);
+        DeckHandler.Instance.CurrentDeck.ChangeCard(DeckHandler.Instance.CurrentDeck.CardShape, card.CardNumber % 13 + 1);
+        string deck = Deck();
+
+        string shown = Harness.Play("tap DeckHandler/Deck#1", "wait 1", "show");
+        Assert.Contains("root/undoText: Made a mistake?", shown);
+        Harness.Play("tap CardHandler/Card#3", "click OnClickUndoCard");
+        Assert.Equal(deck, Deck());
+        Assert.False(TutorialHandler.Instance.IsTutorial);
+        Assert.Equal(750, PriveLio.Wallet.GetItemCount("coin"));
+    }
+
+    [Fact]
     public void ReadyPopupBoosterLessonPicksTheHighlightAndGrantsItOnce()
     {
         Start(0, 4);
