@@ -1,8 +1,9 @@
 // Stand-in for the games sign-in service (achievements and leaderboard) behind the engine's Social
 // API and the game's SocialPlatformBase: it signs in locally, records the achievements and scores
-// reported and the screens asked for, shows nothing, and writes one line of each to the console.
+// reported and the screens asked for, shows nothing, and logs each.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 namespace GamesSignIn
 {
@@ -58,6 +59,6 @@ namespace GamesSignIn
             Log(screen + " shown");
         }
 
-        static void Log(string text) => Console.Error.WriteLine("(games sign-in) " + text);
+        static void Log(string text) => Debug.Log("games sign-in: " + text);
     }
 }

@@ -58,6 +58,8 @@ public static class Program
             case "show": Show(); return;
             case "wait": Run(float.Parse(a[0], CultureInfo.InvariantCulture)); return;
             case "quit": Application.Quit(); return;
+            case "scene": Scene.ChangeTo(a[0], a.Length > 1 ? Enum.Parse(typeof(Scene).Assembly.GetType(a[0] + "Handler+STATE"), a[1]) : null); break;
+            case "popup": Scene.ShowPopup(a[0], a.Length > 2 ? DataContainer<Data.Root>.Data.packs[int.Parse(a[1])].levels[int.Parse(a[2])] : null); break;
             case "click": Click(a[0], a.Length > 1 ? a[1] : null); break;
             case "tap": Tap(Find(string.Join(" ", a)), 0); break;
             case "rtap": Tap(Find(string.Join(" ", a)), 1); break;
@@ -121,7 +123,16 @@ public static class Program
         var text = g.GetComponent<TextMeshPro>();
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
-        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName);
+        if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName + (sprite.color.a < 1f ? " (alpha " + sprite.color.a + ")" : ""));
+        if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
+        var toggle = g.GetComponent<tk2dUIToggleButton>();
+        if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
+        // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
+        if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
+        // On a card: a moss layer (while its moss shows), the net, crab, curtain, ink or bomb; and a highlight marker.
+        bool onCard = g.transform.parent != null && g.transform.parent.GetComponent<Card>() != null;
+        if (text == null && sprite == null && g.transform.childCount == 0 && (onCard && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtain" or "curtainInk" or "bomb") || g.name == "CardHint")) output.WriteLine(path + ": (on)");
+        if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
 
@@ -130,7 +141,12 @@ public static class Program
         var parts = path.Split('/');
         var g = VisibleRoots().LastOrDefault(r => r.name == parts[0]);
         for (int i = 1; g != null && i < parts.Length; i++)
-            g = Children(g).Where(c => c.name == parts[i]).Select(c => c.obj).FirstOrDefault();
+        {
+            // A name may hold '/' itself (the editor's tiles are named "x/y").
+            string name = parts[i];
+            while (!Children(g).Any(c => c.name == name) && i + 1 < parts.Length) name += "/" + parts[++i];
+            g = Children(g).Where(c => c.name == name).Select(c => c.obj).FirstOrDefault();
+        }
         if (g == null) throw new ArgumentException("nothing at " + path);
         return g;
     }
@@ -168,7 +184,7 @@ public static class Program
         item.SimulateClick();
     }
 
-    /// <summary>A touch on the object (button 0; on a button it presses it) or a right-button press (1), with the pointer on it.</summary>
+    /// <summary>A touch on the object (button 0) or a right-button press (1), with the pointer on it.</summary>
     static void Tap(GameObject g, int button)
     {
         if (Locked()) return;
@@ -180,12 +196,6 @@ public static class Program
             Input.Press(KeyCode.Mouse1);
             Frame();
             Input.Release(KeyCode.Mouse1);
-            return;
-        }
-        var uiItem = g.GetComponent<tk2dUIItem>();
-        if (uiItem != null)
-        {
-            uiItem.SimulateClick();
             return;
         }
         var receiver = g;

@@ -32,10 +32,12 @@ namespace UnityEngine
     {
         /// <summary>
         /// What the scene and prefab files add beyond the blank placeholders, one line each:
-        /// "Class.field" gives an array's length or its elements' names (or a single object's name);
-        /// "Type+" gives an extra component that objects of that type carry ("Class.field+": the
-        /// GameObject of that field, e.g. a badge's sprite); a prefab name gives the
-        /// class it holds when that class has another name.
+        /// "Class.field" gives an array's length or its elements' names (or a single object's name, as
+        /// "parent/child/name+Type" for a placeholder under blank parents carrying an extra component);
+        /// "Type+" gives an extra component that objects of that type carry; a prefab name gives the
+        /// class it holds when that class has another name; a GameObject field naming a class points
+        /// at that prefab; "Prefab/" names the children a prefab
+        /// holds that no field names (its buttons).
         /// </summary>
         static readonly Dictionary<string, string> Table = new Dictionary<string, string>
         {
@@ -46,23 +48,40 @@ namespace UnityEngine
             ["ReadyPopupHandler.stars"] = "3",
             ["ReadyPopupHandler.hightlightItem"] = "highlight",
             ["ReadyPopupHandler.bombItem"] = "bomb",
+            ["LevelWidget.stars"] = "3",
             ["PlaySceneHandler.btnItems"] = "2",
             ["ComboHandler.combos"] = "5",
             ["SettingPopupHandler.settings"] = "2",
             ["SettingPopupHandler.sfx"] = "1",
             ["SettingPopupHandler.bgm"] = "1",
             ["StorePopupHandler.arrows"] = "2",
-            ["StorePopupHandler.items"] = "beginnersluck,5000coins,10000coins,27500coins,60000coins,132000coins,340000coins,adsfree,video",
+            ["StorePopupHandler.items"] = "beginnersluck,27500coins,5000coins,10000coins,60000coins,132000coins,340000coins,adsfree,video",
             ["StorePopupHandler.itemsCost"] = "8",
+            ["WeekendSalePopup/"] = "weekendpack,captainspocket",
             ["HowToPlayPopupHandler.arrows"] = "2",
+            ["tk2dUIScrollPage.pages"] = "2",
             ["DailyRewardPopupHandler.cards"] = "3",
             ["CustomStretcher.playTexture"] = "1",
             ["itemUsePopup"] = "ItemUseEffect",
             ["LevelClear"] = "LevelClearEffect",
             ["Quest"] = "QuestWidget",
-            ["MainSceneHandler.questBadge+"] = "tk2dSprite",
-            ["PackageSceneHandler.questBadge+"] = "tk2dSprite",
-            ["PlaySceneHandler.questBadge+"] = "tk2dSprite",
+            ["MainSceneHandler.questBadge"] = "questBadge+tk2dSprite",
+            ["PackageSceneHandler.questBadge"] = "questBadge+tk2dSprite",
+            ["PlaySceneHandler.questBadge"] = "questBadge+tk2dSprite",
+            ["TutorialHandler.contents"] = "root/contents",
+            ["TutorialHandler.desc"] = "root/contents/desc",
+            ["TutorialHandler.btnOK"] = "root/contents/btnOK",
+            ["TutorialHandler.btnSkip"] = "root/contents/btnSkip",
+            ["TutorialHandler.undoText"] = "root/undoText",
+            ["TutorialHandler.btnUndoOK"] = "root/btnUndoOK",
+            ["TutorialHandler.bg"] = "root/bg+tk2dSprite",
+            ["TutorialHandler.mask"] = "root/mask+tk2dSprite",
+            ["TutorialHandler.deckMask"] = "root/deckMask+tk2dSprite",
+            ["TutorialHandler.tapTextbox"] = "root/tapTextbox+tk2dSprite",
+            ["ReadyPopupHandler.tutorial"] = "tutorial+tk2dSprite",
+            ["EditorSceneHandler.prefabTile"] = "EPrefab.Tile",
+            ["EditorSceneHandler.prefabCard"] = "EPrefab.Card",
+            ["EditorScene/"] = "BASE,BARRIER,RANDOM,MOVE,LINK1,LINK2,MULTIBARRIER,CURTAIN",
         };
 
         static List<Type> componentTypes;
@@ -92,6 +111,8 @@ namespace UnityEngine
                 var root = new GameObject(name);
                 var type = FindType(name);
                 if (type != null) Fill(root.AddComponent(type), new List<Component>());
+                if (Table.TryGetValue(name + "/", out var children))
+                    foreach (var child in children.Split(',')) new GameObject(child).transform.SetParent(root.transform, false);
                 return root;
             }
             finally
@@ -133,11 +154,10 @@ namespace UnityEngine
                     for (int i = 0; i < names.Length; i++) array.SetValue(Make(t.GetElementType(), names[i], c.gameObject, chain), i);
                     f.SetValue(c, array);
                 }
+                else if (t == typeof(GameObject) && spec != null && FindType(spec) != null && f.GetValue(c) == null)
+                    f.SetValue(c, Resources.Load<GameObject>(spec));
                 else if (IsEngineObject(t) && f.GetValue(c) == null)
-                {
                     f.SetValue(c, Make(t, spec ?? f.Name, c.gameObject, chain));
-                    if (f.GetValue(c) is GameObject made && Table.TryGetValue(key + "+", out var part)) made.AddComponent(FindType(part));
-                }
             }
             chain.Remove(c);
         }
@@ -150,8 +170,22 @@ namespace UnityEngine
                 // prefab's child would point back at its parent.
                 var owner = chain.LastOrDefault(o => t.IsInstanceOfType(o));
                 if (owner != null && t != typeof(Transform)) return owner;
-                var g = new GameObject(name);
+                // "a/b/name+Type": the placeholder sits under the children a/b (blank, made once) and
+                // carries an extra component Type, as the prefab's hierarchy would have it.
+                var parts = name.Split('+');
+                var path = parts[0].Split('/');
+                GameObject Child(GameObject of, string n) => of.transform.Cast<Transform>().Select(c => c.gameObject).FirstOrDefault(c => c.name == n);
+                for (int i = 0; i < path.Length - 1; i++)
+                {
+                    var child = Child(parent, path[i]);
+                    if (child == null) (child = new GameObject(path[i])).transform.SetParent(parent.transform, false);
+                    parent = child;
+                }
+                var made = path.Length > 1 && t == typeof(GameObject) ? Child(parent, path[^1]) : null;
+                if (made != null) return made;
+                var g = new GameObject(path[^1]);
                 g.transform.SetParent(parent.transform, false);
+                if (parts.Length > 1) g.AddComponent(FindType(parts[1]));
                 if (t == typeof(GameObject)) return g;
                 if (t == typeof(Transform)) return g.transform;
                 var comp = t.IsAbstract ? null : g.AddComponent(t);
