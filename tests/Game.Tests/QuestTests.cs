@@ -37,6 +37,7 @@ public class QuestTests
         var shown = Harness.Play("click OnClickQuest", "show");
         Assert.Contains("Quest#1/textDesc: Play 2 levels", shown);
         Assert.Contains("Quest#1/textProgress: 2/2", shown);
+        Assert.Contains("Quest#1/btnReward: (button)", shown);
         Assert.Contains("Quest#2/textProgress: 0/2", shown);
 
         Assert.Contains("== CoinTrail", Harness.Play("tap QuestPopup/scrollArea/contentContainer/Quest#1/btnReward", "show"));
