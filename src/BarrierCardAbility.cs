@@ -1,6 +1,6 @@
 /// <summary>
 /// A barrier card: it shows the barrier icon and is collected like any other card; removing it
-/// frees the cards beneath and counts toward the barrier (seaweed) quest.
+/// frees the cards beneath.
 /// </summary>
 public class BarrierCardAbility : ICardAbility
 {
@@ -21,7 +21,5 @@ public class BarrierCardAbility : ICardAbility
 				SingletonMonoBehaviour<CardHandler>.Instance.willbeVisibleCards.Add(_card.GetBottomCard(i));
 		}
 		SingletonMonoBehaviour<CardHandler>.Instance.ChangeChanceCard();
-
-		GooglePlayPopupHandler.ReportRemoveBarrierCardQuest();
 	}
 }
