@@ -58,8 +58,6 @@ public static class Program
             case "show": Show(); return;
             case "wait": Run(float.Parse(a[0], CultureInfo.InvariantCulture)); return;
             case "quit": Application.Quit(); return;
-            case "scene": Scene.ChangeTo(a[0], a.Length > 1 ? Enum.Parse(typeof(Scene).Assembly.GetType(a[0] + "Handler+STATE"), a[1]) : null); break;
-            case "popup": Scene.ShowPopup(a[0], a.Length > 2 ? DataContainer<Data.Root>.Data.packs[int.Parse(a[1])].levels[int.Parse(a[2])] : null); break;
             case "click": Click(a[0], a.Length > 1 ? a[1] : null); break;
             case "tap": Tap(Find(string.Join(" ", a)), 0); break;
             case "rtap": Tap(Find(string.Join(" ", a)), 1); break;

@@ -15,6 +15,7 @@ public class PackageTests
 	static void Boot(params string[] keyValues)
 	{
 		Harness.FreshSave();
+		Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null; // a scene left by a reset stays subscribed
 		AdsFreePopupHandler.PlayCount = 0;
 		for (int i = 0; i < keyValues.Length; i += 2)
 			PlayerPrefs.SetString(keyValues[i], keyValues[i + 1]);
@@ -23,6 +24,33 @@ public class PackageTests
 	}
 
 	static int Coins() => PriveLio.Wallet.GetItemCount("coin");
+
+	const string Hammers = "{\"coin\":1000,\"hammer\":10}";
+
+	/// <summary>Plays the level that record_game names from the main screen, as PlayTests does, and clears it.</summary>
+	static string PlayAndClear(params string[] then)
+	{
+		Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 4", "click OnClickSkip");
+		return Clear(then);
+	}
+
+	/// <summary>
+	/// Hammers a face-up card until the board is empty (ranks are dealt at random, a hammer takes
+	/// any face-up card), waits out the result popup's stars, then runs the commands.
+	/// </summary>
+	static string Clear(params string[] then)
+	{
+		for (int i = 0; i < 10 && CardHandler.Instance.GetCardCount() > 0; i++)
+		{
+			Card card = CardHandler.Instance.VisibleCardList.First(c => c.IsVisible);
+			Harness.Play("click OnClickHammerItem");
+			card.gameObject.SendMessage("OnMouseDown");
+			Harness.Play("wait 2");
+		}
+		Harness.Play("wait 8");
+		Assert.Equal("ResultPopup", Popups());
+		return Harness.Play(then);
+	}
 
 	[Fact]
 	public void PacksShowClearedOpenLockedAndComingSoonAndTheSelectedPacksLevelsWithStars()
@@ -107,31 +135,35 @@ public class PackageTests
 	[Fact]
 	public void AfterAClearedLevelTheStarsFillAndTheNextLevelIsOffered()
 	{
-		Boot("record_game", Game(0, 2), "record_level_0_1", Clear(2));
-		var s = Harness.Play("scene PackageScene LEVELCLEAR", "show");
-		Assert.Contains(L + "#1/stars1: star_off", s);
+		Boot("record_game", Game(0, 2), "wallet", Hammers);
+		var s = PlayAndClear("click OnClickNext", "show");
+		Assert.Contains(L + "#2/stars1: star_off", s);
 		s = Harness.Play("wait 1.5", "show");
-		Assert.Contains(L + "#1/stars1: star_on", s);
-		Assert.Contains("ReadyPopup/title: Beach-3", s);
-		Assert.True(DataContainer<Data.Root>.Data.packs[0].levels[1].record.isClearAnimation);
+		Assert.Contains(L + "#2/stars2: star_on", s);
+		Assert.Contains("ReadyPopup/title: Beach-4", s);
+		Assert.True(DataContainer<Data.Root>.Data.packs[0].levels[2].record.isClearAnimation);
 	}
 
 	[Theory]
-	[InlineData("click OnClickOpen|wait 1|click OnClickClaim", 1500)]
-	[InlineData("click OnClickOpen|wait 1|click OnClickVideo", 2500)]
-	[InlineData("key Escape", 1500)]
-	public void APackClearPaysItsRewardAndTheNextPackUnlocks(string commands, int coins)
+	[InlineData("click OnClickOpen|wait 1|click OnClickClaim", 500)]
+	[InlineData("click OnClickOpen|wait 1|click OnClickVideo", 1500)]
+	[InlineData("key Escape", 500)]
+	public void APackClearPaysItsRewardAndTheNextPackUnlocks(string commands, int reward)
 	{
-		Boot("record_game", Game(1, 0), "record_level_0_9", Clear(3));
-		Harness.Play("popup PackageClearPopup 0 9");
-		Harness.Play(commands.Split('|'));
+		Boot("record_game", Game(0, 9), "wallet", Hammers);
+		PlayerPrefs.SetInt("TUTORIAL_0_9", 1);
+		PlayAndClear("click OnClickNext");
+		Assert.Equal("PackageClearPopup", Popups());
+		int coins = Coins();
 		Harness.Play("wait 1");
-		Assert.Equal("", Popups());
-		Assert.Equal(coins, Coins());
+		Harness.Play(commands.Split('|'));
+		while (Popups() != "")
+			Harness.Play("wait 0.1");
+		Assert.Equal(coins + reward, Coins());
 		Assert.True(DataContainer<Data.Root>.Data.packs[0].record.isClearPack);
 
-		Assert.Contains(W + "#1/icon: package_lock", Harness.Play("scene PackageScene PACKCLEAR", "show"));
-		var s = Harness.Play("wait 1.5", "show");
+		Assert.Contains(W + "#1/icon: package_lock", Harness.Play("show"));
+		var s = Harness.Play("wait 2.5", "show");
 		Assert.Contains(W + "#1/icon: package_open", s);
 		Assert.Contains(W + "#1/bg: package_bg_select", s);
 		Assert.Contains("ReadyPopup/title: Harbor-1", s);
@@ -146,19 +178,20 @@ public class PackageTests
 	}
 
 	[Fact]
-	public void TheAdsFreeOfferComesAfterFivePlaysAndADeclinedPurchaseLeavesItOpen()
+	public void TheAdsFreeOfferComesAfterTheFifthPlayAndADeclinedPurchaseLeavesItOpen()
 	{
-		Boot("record_game", Game(0, 2), "record_level_0_1", Clear(2));
+		Boot("record_game", Game(0, 2), "wallet", Hammers);
 		AdsFreePopupHandler.PlayCount = 4;
-		Harness.Play("scene PackageScene LEVELCLEAR", "wait 1.5");
-		Assert.Equal("ReadyPopup", Popups());
-
-		AdsFreePopupHandler.PlayCount = 5;
-		Harness.Play("scene PackageScene LEVELCLEAR", "wait 1.5", "click OnClickBuy");
+		PlayAndClear("click OnClickNext", "wait 1.5", "click OnClickBuy");
 		Assert.Equal("AdsFreePopup", Popups());
 		Assert.False(Scene.IsLocked);
 		Harness.Play("click OnClickClose");
 		Assert.Equal("ReadyPopup", Popups());
 		Assert.False(AdsFreePopupHandler.CanShowAdsFreePopup());
+
+		Harness.Play("click OnClickPlay", "wait 4");
+		Clear("click OnClickNext", "wait 1.5");
+		Assert.Equal(1, AdsFreePopupHandler.PlayCount);
+		Assert.Equal("ReadyPopup", Popups());
 	}
 }
