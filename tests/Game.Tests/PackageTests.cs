@@ -27,7 +27,7 @@ public class PackageTests
 
 	const string Hammers = "{\"coin\":1000,\"hammer\":10}";
 
-	/// <summary>Plays the level that record_game names from the main screen, as PlayTests does, and clears it.</summary>
+	/// <summary>Plays the level that record_game names from the main screen, as TutorialTests does, and clears it.</summary>
 	static string PlayAndClear(params string[] then)
 	{
 		Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 4", "click OnClickSkip");
