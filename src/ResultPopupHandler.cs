@@ -343,7 +343,12 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
         }
 
         BMSoundHelper.Play("btn_click");
-        Scene.ShowPopup("SettingPopup", SettingPopupHandler.STATE.OTHER);
+        // Home in the settings leaves through this popup's "main", which the play scene handles.
+        Scene.ShowPopup("SettingPopup", SettingPopupHandler.STATE.OTHER, (parms) =>
+        {
+            if ("main".Equals(parms))
+                Scene.ClosePopup("ResultPopup", "main");
+        });
     }
 
     private void OnClickVideo()

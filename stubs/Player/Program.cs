@@ -187,7 +187,8 @@ public static class Program
         }
         var receiver = g;
         while (receiver.transform.parent != null && !Has(receiver, "OnMouseDown")) receiver = receiver.transform.parent.gameObject;
-        var collider = receiver.GetComponent<BoxCollider>();
+        // A handler's serialized collider (its placeholder child "collider") stands for its own.
+        var collider = receiver.GetComponent<BoxCollider>() ?? receiver.transform.Find("collider")?.GetComponent<BoxCollider>();
         if (collider != null && (!collider.enabled || collider.size == Vector3.zero))
         {
             output.WriteLine("(nothing to tap)");
