@@ -1,0 +1,143 @@
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+public class PlayTests
+{
+    static CardHandler C => CardHandler.Instance;
+    static DeckHandler D => DeckHandler.Instance;
+    static int Coin => PriveLio.Wallet.GetItemCount("coin");
+    static Data.LevelRecord Record => DataContainer<Data.Root>.Data.packs[0].levels[5].record;
+
+    /// <summary>From the main screen: Play, then Play in the Ready popup, on pack 0 level 5 (no lessons).</summary>
+    static string Start()
+    {
+        Harness.FreshSave();
+        PlayerPrefs.SetInt("UPDATE_KEY", 19);
+        PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":0,\"currentLevelIndex\":5}");
+        PlayerPrefs.Save();
+        Harness.Restart();
+        // a fresh program: no handlers left from an earlier run's play scene
+        Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null;
+        Program.Boot();
+        return Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 3", "show");
+    }
+
+    static string Tap(Card c)
+    {
+        int k = 0;
+        foreach (Transform t in C.transform)
+        {
+            if (t == c.transform) break;
+            if (t.name == "Card") k++;
+        }
+        return Harness.Play("tap CardHandler/Card" + (k > 0 ? "#" + k : ""), "show");
+    }
+
+    /// <summary>Turns the draw card to one below the first uncovered card and taps that card.</summary>
+    static string Collect(string wait = "wait 1")
+    {
+        Card c = C.VisibleCardList[0];
+        D.CurrentDeck.ChangeCardInfo('h', c.CardNumber % 13 + 1);
+        return Tap(c) + Harness.Play(wait);
+    }
+
+    [Fact]
+    public void PlayPaysTheCostAndDealsTheBoardFaceUpWhereNothingCoversIt()
+    {
+        string shown = Start();
+        Assert.Equal(950, Coin);
+        Assert.Equal(5, C.GetCardCount());
+        Assert.Equal(2, shown.Split('\n').Count(l => l.StartsWith("CardHandler/Card") && l.Contains("img_card: ") && !l.EndsWith("card_back")));
+        Assert.All(C.CardList, c => Assert.Equal(c.GetTopCardCount() == 0, C.VisibleCardList.Contains(c) && c.IsVisible));
+    }
+
+    [Fact]
+    public void FittingCardIsCollectedWrongOneChangesNothingAndDrawingEndsTheCombo()
+    {
+        Start();
+        Card wrong = C.VisibleCardList[0];
+        D.CurrentDeck.ChangeCardInfo('h', (wrong.CardNumber + 5) % 13 + 1);
+        if (C.VisibleCardList.All(c => !D.CanCollectCard(c)))
+        {
+            Tap(wrong);
+            Assert.Equal(5, C.GetCardCount());
+            Assert.Equal(950, Coin);
+        }
+
+        string shown = Collect();
+        Assert.Equal(4, C.GetCardCount());
+        Assert.Equal(953, Coin);
+        Assert.Contains("PlayScene/comboHandler/combos0: (on)", shown);
+        Assert.Contains("PlayScene/scoreHandler/progress1: filled 0.20", shown);
+
+        shown = Harness.Play("tap DeckHandler", "show");
+        Assert.Equal(8, D.GetCardCount());
+        Assert.DoesNotContain("PlayScene/comboHandler/combos0", shown);
+    }
+
+    [Fact]
+    public void FifthComboPaysTheBonusAndTheClearPaysTheLeftoverDrawCards()
+    {
+        Start();
+        for (int i = 0; i < 4; i++) Collect();
+        Assert.Equal(950 + 3 + 4 + 5 + 6, Coin);
+        Collect("");
+        Assert.Equal(968 + 7, Coin);
+
+        string shown = Harness.Play("wait 12", "show");
+        Assert.Contains("ResultPopup/text: 130", shown);
+        Assert.Contains("ResultPopup/stars2: (on)", shown);
+        // the bonus (5), nine leftover draw cards (3..11 coins) and the clear (37)
+        Assert.Equal(975 + 5 + 63 + 37, Coin);
+
+        Harness.Play("click OnClickVideo", "wait 2");
+        Assert.Equal(1080 + 130, Coin);
+
+        Harness.Play("click OnClickNext");
+        Harness.Restart();
+        Program.Boot();
+        shown = Harness.Play("show");
+        Assert.Contains("MainScene/textTotalStar: 3", shown);
+        Assert.Contains("MainScene/textLevelInfo: Beach - 7", shown);
+    }
+
+    [Theory]
+    [InlineData(0, 1, "== ReadyPopup", "click OnClickReplay")]
+    [InlineData(2, 2, "== PackageScene", "click OnClickClose")]
+    [InlineData(3, 3, "== MainScene", "click OnClickSetting", "click OnClickHome")]
+    public void StarsFollowTheLeftoverDrawCardsAndTheResultLeadsOn(int leftover, int stars, string scene, params string[] clicks)
+    {
+        Start();
+        for (int i = leftover; i < 9; i++) Harness.Play("tap DeckHandler");
+        for (int i = 0; i < 5; i++) Collect();
+        Harness.Play("wait 12");
+
+        Assert.Equal(stars, Record.starCount);
+        Assert.Contains(scene, Harness.Play(clicks.Append("wait 1").Append("show").ToArray()));
+    }
+
+    [Fact]
+    public void EndGameWithAnEmptyDrawPileOpensTheResultAsAFail()
+    {
+        Start();
+        for (int i = 0; i < 9; i++) Harness.Play("tap DeckHandler");
+        Assert.Contains("(nothing to tap)", Harness.Play("tap DeckHandler"));
+
+        string shown = Harness.Play("click OnClickEndGame", "wait 3", "show");
+        Assert.Contains("== ResultPopup", shown);
+        Assert.Contains("ResultPopup/fishClearText: \n", shown);
+        Assert.False(Record.isClear);
+    }
+
+    [Theory]
+    [InlineData("OnClickChangeLevel", "== PackageScene")]
+    [InlineData("OnClickHome", "== MainScene")]
+    public void SettingsInPlayLeaveThroughTheQuitQuestion(string button, string scene)
+    {
+        Start();
+        Assert.Contains("== PlayQuitPopup", Harness.Play("click OnClickSetting", "click " + button, "show"));
+        Assert.Contains("== PlayScene", Harness.Play("click OnClickNo", "show"));
+        Assert.Contains(scene, Harness.Play("click OnClickSetting", "click " + button, "click OnClickYes", "wait 1", "show"));
+    }
+}
