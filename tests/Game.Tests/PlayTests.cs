@@ -140,4 +140,59 @@ public class PlayTests
         Assert.Contains("== PlayScene", Harness.Play("click OnClickNo", "show"));
         Assert.Contains(scene, Harness.Play("click OnClickSetting", "click " + button, "click OnClickYes", "wait 1", "show"));
     }
+
+    static Card[] Board()
+    {
+        Harness.FreshSave();
+        PlaySceneHandler.r = new System.Random(1);
+        // pack 0 level 0: the 2 (card 3) lies on cards 0 and 1, the 7 (card 4) on cards 1 and 2
+        C.EnterGame(DataContainer<Data.Root>.Data.packs[0].levels[0]);
+        return C.CardList.ToArray();
+    }
+
+    [Fact]
+    public void ACardTurnsFaceUpOnlyWhenItsLastTopCardLeaves()
+    {
+        Card[] c = Board();
+        var visible = C.VisibleCardList;
+        Assert.Equal(new[] { c[3], c[4] }, visible);
+        Assert.All(c.Take(3), k => Assert.False(k.IsVisible));
+
+        C.UpdateCard(c[3], true);
+        C.UpdateRemove(c[3], true);
+        Assert.Equal(new[] { c[4], c[0] }, visible);
+        Assert.False(c[1].IsVisible);
+        Assert.Equal(4, C.GetCardCount());
+
+        C.UpdateCard(c[4], true);
+        Assert.Equal(new[] { c[0], c[1], c[2] }, visible);
+
+        C.EnterGame(DataContainer<Data.Root>.Data.packs[0].levels[0]);
+        Assert.Same(visible, C.VisibleCardList);
+        Assert.Equal(2, visible.Count);
+    }
+
+    [Theory]
+    [InlineData(3, true)]
+    [InlineData(8, true)]
+    [InlineData(5, false)]
+    public void ShakeFindsAnUncoveredCardThatWouldHaveFitted(int drawCard, bool found)
+    {
+        Board();
+        Assert.Equal(found, C.AnimationShake(drawCard));
+    }
+
+    [Theory]
+    [InlineData(2.5f, "00:01", true)]
+    [InlineData(0.5f, "00:00", false)]
+    public void PlayTimeCountsDownAndGivesItsStarOnlyWithSecondsLeft(float seconds, string shown, bool star)
+    {
+        Harness.FreshSave();
+        var timer = Object.Instantiate(Resources.Load<GameObject>("PlayTimeHandler")).GetComponent<PlayTimeHandler>();
+        timer.Init(seconds);
+        Assert.Contains(shown, Harness.Play("wait 1", "show"));
+        Assert.False(timer.IsGetStar(false));
+        Assert.Equal(star, timer.IsGetStar(true));
+        Assert.Equal(star, timer.transform.Find("star").gameObject.activeSelf);
+    }
 }
