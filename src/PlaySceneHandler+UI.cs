@@ -294,9 +294,9 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 IncreaseVideoShowCount();
 
                 // The video reward shares morecardUseCount with the coin purchase, so watching an
-                // ad also raises the next coin price. UpdateCost is not called here, so the price
-                // label is left as it was.
+                // ad also raises the next coin price.
                 morecardUseCount++;
+                UpdateCost();
             }
             else
             {

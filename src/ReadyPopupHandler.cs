@@ -59,7 +59,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
             stars[i].SetActive(false);
         }
 
-        if (AdManager.IsPossibleToShowVideo())
+        if (AdManager.IsPossibleToShowVideo() && IsPossibleVideoPlay())
         {
             btnVideoPlay.SetActive(true);
         }
@@ -434,7 +434,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
                 }
 
                 // The booster popup may show an ad, so video availability is checked again.
-                if (AdManager.IsPossibleToShowVideo())
+                if (AdManager.IsPossibleToShowVideo() && IsPossibleVideoPlay())
                 {
                     btnVideoPlay.SetActive(true);
                 }

@@ -116,6 +116,16 @@ public class PackageTests
 		Assert.Equal(coins, Coins());
 	}
 
+	[Theory]
+	[InlineData(2, true)]
+	[InlineData(3, false)]
+	public void TheReadyPopupOffersThreeVideoPlaysADay(int played, bool offered)
+	{
+		Boot("VIDEOPLAY_REWARD_DATE", System.DateTime.Now.ToString("yyyy/MM/dd 00:00:00"));
+		PlayerPrefs.SetInt("VIDEOPLAY_REWARD_COUNT", played);
+		Assert.Equal(offered, Harness.Play("click OnClickPackage", "tap " + L, "show").Contains("ReadyPopup/btnVideoPlay"));
+	}
+
 	[Fact]
 	public void WithTooFewCoinsPlayOpensTheStoreAndTheVideoButtonBounces()
 	{

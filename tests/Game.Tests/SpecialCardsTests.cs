@@ -114,6 +114,7 @@ public class SpecialCardsTests
         for (int i = 0; i < 5; i++) Harness.Play("tap DeckHandler");
         Harness.Play("click OnClick5MoreCardsVideo", "wait 2");
         Assert.Equal(5, DeckHandler.Instance.GetCardCount());
+        Assert.Contains("btn5MoreCardCost: 350", Harness.Play("show"));
     }
 
     [Fact]
