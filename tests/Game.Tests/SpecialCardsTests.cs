@@ -154,7 +154,7 @@ public class SpecialCardsTests
         DeckHandler.Instance.CurrentDeck.ChangeCardInfo('h', first.CardNumber % 13 + 1);
         Object.FindObjectOfType<CardHintHandler>().UpdateHint();
         Assert.True(first.IsHintCard);
-        Assert.Contains("cardHintHandler/CardHint: (on)", Harness.Play("show"));
+        Assert.Matches(@"cardHintHandler/CardHint(#\d+)?: \(on\)", Harness.Play("show")); // the pool hands back any marker
         Assert.Equal(0, Wallet.GetItemCount("highlight") + Wallet.GetItemCount("bomb"));
 
         Joker();
