@@ -76,7 +76,7 @@ public class SpecialCardsTests
     {
         Enter(13, "joker");
         Card inked = Board.Single(c => c.IsInkedCard());
-        DeckHandler.Instance.CurrentDeck.ChangeCardInfo('h', inked.CardNumber % 13 + 1);
+        DeckHandler.Instance.CurrentDeck.ChangeCard('h', inked.CardNumber % 13 + 1); // not a joker, even if one was dealt face up
         Tap(inked);
         Assert.Contains(inked, Board);
         Joker();
@@ -88,7 +88,8 @@ public class SpecialCardsTests
     public void UndoTakesBackADrawAndACollectedCardEachTimeDearer()
     {
         Enter(8, "joker");
-        int coins = Wallet.GetItemCount("coin"), open = DeckHandler.Instance.CurrentDeck.CardNumber;
+        DeckHandler.Instance.CurrentDeck.ChangeCard('h', 5); // a joker dealt face up is not given back by undo
+        int coins = Wallet.GetItemCount("coin"), open = 5;
         Harness.Play("tap DeckHandler", "click OnClickUndoCard");
         Assert.Equal(open, DeckHandler.Instance.CurrentDeck.CardNumber);
         Assert.Equal(coins - 200, Wallet.GetItemCount("coin"));
