@@ -6,7 +6,7 @@ using UnityEngine;
 /// face-up cards around it (within two index places, as far as a curtain's ink reaches) leave the
 /// board as a hammer's blow takes them, and then the cards below the bomb card are freed.
 /// </summary>
-public class BombCardAbility : ICardAbility
+public class BombCardAbility : BaseCardAbility
 {
 	private Card card;
 	private Animator bomb;
@@ -31,12 +31,6 @@ public class BombCardAbility : ICardAbility
 				SingletonMonoBehaviour<CardHandler>.Instance.UpdateUseHammerItem(around[i]);
 		}
 
-		for (int i = 0; i < _card.GetBottomCardCount(); i++)
-		{
-			_card.GetBottomCard(i).RemoveTopCard(_card);
-			if (_card.GetBottomCard(i).GetTopCardCount() <= 0)
-				SingletonMonoBehaviour<CardHandler>.Instance.willbeVisibleCards.Add(_card.GetBottomCard(i));
-		}
-		SingletonMonoBehaviour<CardHandler>.Instance.ChangeChanceCard();
+		base.UpdateCard(_card);
 	}
 }

@@ -122,14 +122,17 @@ public static class Program
         if (text != null) output.WriteLine(path + ": " + text.text);
         var sprite = g.GetComponent<tk2dBaseSprite>();
         if (sprite != null) output.WriteLine(path + ": " + sprite.CurrentSpriteName + (sprite.color.a < 1f ? " (alpha " + sprite.color.a + ")" : ""));
-        if (text == null && sprite == null && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
+        bool bare = text == null && sprite == null;
+        if (bare && g.name.StartsWith("btn")) output.WriteLine(path + ": (button)");
         var toggle = g.GetComponent<tk2dUIToggleButton>();
         if (toggle != null) output.WriteLine(path + ": " + (toggle.IsOn ? "on" : "off"));
-        // A lit star or combo slot (nothing drawn but itself), and a bar filled through its material's "_Alpha" offset.
-        if (text == null && sprite == null && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos"))) output.WriteLine(path + ": (on)");
-        // On a card: a moss layer (while its moss shows), the net, crab, curtain, ink or bomb; and a highlight marker.
+        // A lit marker, nothing drawn but itself: a star or combo slot, a highlight marker, and on a card
+        // a moss layer (while its moss shows), the net, crab, curtain, ink or bomb.
         bool onCard = g.transform.parent != null && g.transform.parent.GetComponent<Card>() != null;
-        if (text == null && sprite == null && g.transform.childCount == 0 && (onCard && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtain" or "curtainInk" or "bomb") || g.name == "CardHint")) output.WriteLine(path + ": (on)");
+        if (bare && g.transform.childCount == 0 && (g.name.StartsWith("stars") || g.name.StartsWith("combos") || g.name == "CardHint"
+            || onCard && (g.name.StartsWith("multiBarriers") && g.transform.parent.Find("parentMultiBarrier").gameObject.activeSelf || g.name is "net" or "crab" or "curtain" or "curtainInk" or "bomb")))
+            output.WriteLine(path + ": (on)");
+        // A bar filled through its material's "_Alpha" offset.
         if (g.name.StartsWith("progress") && g.GetComponent<Renderer>() is Renderer bar && bar.GetType() == typeof(Renderer)) output.WriteLine(path + ": filled " + (1 - bar.material.GetTextureOffset("_Alpha").x).ToString("0.00", CultureInfo.InvariantCulture));
         foreach (var (child, name) in Children(g)) ShowTree(child, path + "/" + name);
     }
