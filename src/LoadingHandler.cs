@@ -3,8 +3,8 @@ using Data;
 
 /// <summary>
 /// The "Loading" scene that EmptyScene hands off to: brings up the game data, the wallet, the
-/// texts and the platform times, sets the star and clear totals from the saved records, and goes
-/// to the main screen.
+/// texts and the platform times, sets the star and clear totals from the saved records, counts the
+/// day for the visit-day quests, and goes to the main screen.
 /// </summary>
 public class LoadingHandler : MonoBehaviour
 {
@@ -26,6 +26,9 @@ public class LoadingHandler : MonoBehaviour
 					Director.levelClearCount++;
 			}
 		}
+
+		SPT.QuestManager.Instance.UpdateVisitDayQuest();
+		GooglePlayPopupHandler.ReportVisitQuest();
 
 		Scene.ChangeTo("MainScene", null);
 	}

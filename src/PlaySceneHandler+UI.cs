@@ -633,11 +633,6 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 TutorialHandler.Instance.NextTutorialJoker();
             }
 
-            if(cardHintHandler.IsUse)
-            {
-                cardHintHandler.UpdateHint();
-            }
-
             // The joker is spent only when the animation completes. It is the completion callback
             // that applies it and returns the card to the pool.
             PriveLio.Wallet.Use("joker", 1, "use");
@@ -647,6 +642,11 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
             DeckHandler.Instance.CurrentDeck.ChangeCard( card, true );
             BMPool.Abandon( card.gameObject );
+
+            if(cardHintHandler.IsUse)
+            {
+                cardHintHandler.UpdateHint();
+            }
 
             Scene.Unlock();
             Unlock();

@@ -8,8 +8,8 @@ namespace SPT
 	/// <summary>
 	/// The quests of the shipped Data/text/quest.txt by category, in table order, and the player's
 	/// progress on them. Each category keeps one count in PlayerPrefs under "quest_count_&lt;category&gt;":
-	/// a sum for plays, missed cards, combo bonuses and removed special cards, the best value for the
-	/// longest combo, and the game's own total for cleared levels and stars. A quest whose count is
+	/// a sum for days played, plays, missed cards, combo bonuses and removed special cards, the best
+	/// value for the longest combo, and the game's own total for cleared levels and stars. A quest whose count is
 	/// reached is recorded under "quest_&lt;category&gt;_&lt;number&gt;" as 1 (done, to be claimed), and as
 	/// 2 once claimed.
 	/// </summary>
@@ -65,6 +65,17 @@ namespace SPT
 		{
 			PlayerPrefs.SetInt(StateKey(quest), STATE_CLAIMED);
 			PlayerPrefs.Save();
+		}
+
+		/// <summary>Counts one for each calendar day the game is started on; the day last counted is
+		/// kept under "quest_lastvisitday".</summary>
+		public void UpdateVisitDayQuest()
+		{
+			string today = System.DateTime.Now.ToString("yyyy-MM-dd");
+			if (PlayerPrefs.GetString("quest_lastvisitday", "") == today)
+				return;
+			PlayerPrefs.SetString("quest_lastvisitday", today);
+			Add("visitday", 1);
 		}
 
 		public void UpdatePlayCountQuest() { Add("playcount", 1); }

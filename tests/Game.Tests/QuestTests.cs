@@ -52,6 +52,21 @@ public class QuestTests
     }
 
     [Fact]
+    public void EachDayTheGameIsStartedOnCountsOnceForTheVisitDayQuests()
+    {
+        AtMain();
+        Harness.Restart();
+        Program.Boot();
+        Assert.Equal(1, Quests.GetCount("visitday"));
+
+        PlayerPrefs.SetString("quest_lastvisitday", System.DateTime.Now.AddDays(-1).ToString("yyyy-MM-dd"));
+        PlayerPrefs.Save();
+        Harness.Restart();
+        Program.Boot();
+        Assert.Equal(1, Quests.GetState(Quest("visitday", 1)));
+    }
+
+    [Fact]
     public void PlayingLevelsMovesTheMatchingQuests()
     {
         AtMain();

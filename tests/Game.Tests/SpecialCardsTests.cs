@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
 using PriveLio;
 using UnityEngine;
 using Xunit;
@@ -158,7 +159,10 @@ public class SpecialCardsTests
         Assert.Matches(@"cardHintHandler/CardHint(#\d+)?: \(on\)", Harness.Play("show")); // the pool hands back any marker
         Assert.Equal(0, Wallet.GetItemCount("highlight") + Wallet.GetItemCount("bomb"));
 
+        var open = CardHandler.Instance.VisibleCardList.Where(c => c.IsVisible).ToList();
+        DeckHandler.Instance.CurrentDeck.ChangeCardInfo('h', Enumerable.Range(1, 13).First(r => open.All(c => Mathf.Abs(r - c.CardNumber) is not (1 or 12)))); // fits no face-up card
         Joker();
+        Assert.Equal(open.Count, Regex.Matches(Harness.Play("show"), @"CardHint(#\d+)?: \(on\)").Count); // the joker takes every one
         Tap(bomb);
         Assert.Equal(3, Board.Count);
         Assert.All(Board, c => Assert.True(c.IsVisible));
