@@ -181,7 +181,7 @@ public partial class CardHandler : SingletonMonoBehaviour<CardHandler>
 	}
 
 	/// <summary>Ranks one apart, the king and the ace being next to each other.</summary>
-	private static bool IsNextNumber(int a, int b)
+	public static bool IsNextNumber(int a, int b)
 	{
 		int diff = Mathf.Abs(a - b);
 		return diff == 1 || diff == 12;

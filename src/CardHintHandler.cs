@@ -61,10 +61,6 @@ public class CardHintHandler : MonoBehaviour
 		Deck deck = DeckHandler.Instance.CurrentDeck;
 		if (deck.Type == Deck.DECKTYPE.JOKER)
 			return true;
-		if (card.IsInkedCard())
-			return false;
-
-		int difference = Mathf.Abs(deck.CardNumber - card.CardNumber);
-		return difference == 1 || difference == 12;
+		return !card.IsInkedCard() && CardHandler.IsNextNumber(deck.CardNumber, card.CardNumber);
 	}
 }

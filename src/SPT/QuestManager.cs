@@ -9,9 +9,9 @@ namespace SPT
 	/// The quests of the shipped Data/text/quest.txt by category, in table order, and the player's
 	/// progress on them. Each category keeps one count in PlayerPrefs under "quest_count_&lt;category&gt;":
 	/// a sum for days played, plays, missed cards, combo bonuses and removed special cards, the best
-	/// value for the longest combo, and the game's own total for cleared levels and stars. A quest whose count is
-	/// reached is recorded under "quest_&lt;category&gt;_&lt;number&gt;" as 1 (done, to be claimed), and as
-	/// 2 once claimed.
+	/// value for the longest combo, and the game's own total for cleared levels and stars. A quest
+	/// whose count is reached is recorded under "quest_&lt;category&gt;_&lt;number&gt;" as 1 (done, to be
+	/// claimed), and as 2 once claimed.
 	/// </summary>
 	public class QuestManager : Singleton<QuestManager>
 	{
