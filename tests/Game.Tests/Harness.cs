@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -12,13 +13,19 @@ using Xunit;
 /// </summary>
 static class Harness
 {
-    public static string SaveDir { get; private set; }
-
     public static void FreshSave()
     {
-        SaveDir = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
-        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", SaveDir);
+        Environment.SetEnvironmentVariable("GAME_SAVE_DIR", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N")));
         Restart();
+    }
+
+    /// <summary>A fresh save, with what save sets, started and past the update gift and the daily reward.</summary>
+    public static void AtMain(Action save = null)
+    {
+        FreshSave();
+        save?.Invoke();
+        Program.Boot();
+        Play("click OnClickClose", "click OnClickClose");
     }
 
     /// <summary>A new run on the same save folder: what was saved is read back from disk.</summary>
@@ -36,10 +43,17 @@ static class Harness
         FirstOfferPopupHandler.DidShowPopup = false;
         FirstOfferPopupHandler.LevelClearCount = 0;
         GamesSignIn.PlayGames.Reset();
+        // a fresh program: no card handlers left from an earlier run's play scene
+        Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null;
     }
 
     static void Clear(Type type, string field) =>
         type.GetField(field, BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+
+    /// <summary>The open popups, bottom first.</summary>
+    public static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
+
+    public static int Coins() => PriveLio.Wallet.GetItemCount("coin");
 
     /// <summary>Typed player commands, one a line; gives back what they print.</summary>
     public static string Play(params string[] commands)

@@ -7,23 +7,19 @@ public class PackageTests
 	const string W = "PackageScene/packageScrollableArea/contentContainer/PackageWidget";
 	const string L = "PackageScene/levelScrollableArea/contentContainer/LevelWidget";
 
-	static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
 	static string Game(int pack, int level) => "{\"currentPackageIndex\":" + pack + ",\"currentLevelIndex\":" + level + "}";
 	static string Clear(int stars) => "{\"isClear\":true,\"starCount\":" + stars + "}";
 
 	/// <summary>A run on a save holding these records (as the play and result code leave them), past the entry popups.</summary>
 	static void Boot(params string[] keyValues)
 	{
-		Harness.FreshSave();
-		Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null; // a scene left by a reset stays subscribed
 		AdsFreePopupHandler.PlayCount = 0;
-		for (int i = 0; i < keyValues.Length; i += 2)
-			PlayerPrefs.SetString(keyValues[i], keyValues[i + 1]);
-		Program.Boot();
-		Harness.Play("click OnClickClose", "click OnClickClose");
+		Harness.AtMain(() =>
+		{
+			for (int i = 0; i < keyValues.Length; i += 2)
+				PlayerPrefs.SetString(keyValues[i], keyValues[i + 1]);
+		});
 	}
-
-	static int Coins() => PriveLio.Wallet.GetItemCount("coin");
 
 	const string Hammers = "{\"coin\":1000,\"hammer\":10}";
 
@@ -48,7 +44,7 @@ public class PackageTests
 			Harness.Play("wait 2");
 		}
 		Harness.Play("wait 8");
-		Assert.Equal("ResultPopup", Popups());
+		Assert.Equal("ResultPopup", Harness.Popups());
 		return Harness.Play(then);
 	}
 
@@ -89,7 +85,7 @@ public class PackageTests
 	{
 		Boot("record_game", Game(0, 1), "record_level_0_0", Clear(2), "wallet", "{\"coin\":1000,\"highlight\":2}");
 		var s = Harness.Play("click OnClickPackage", "tap " + L + "#2", "tap " + L, "show");
-		Assert.Equal("ReadyPopup", Popups());
+		Assert.Equal("ReadyPopup", Harness.Popups());
 		Assert.Contains("ReadyPopup/costCoin: 50 coins", s);
 		Assert.Contains("ReadyPopup/title: Beach-1", s);
 		var stars = Engine.Roots.Last().GetComponent<ReadyPopupHandler>().transform;
@@ -112,8 +108,8 @@ public class PackageTests
 		Boot();
 		var s = Harness.Play("click OnClickPackage", "tap " + L, command, "show");
 		Assert.StartsWith("== " + scene, s);
-		Assert.Equal("", Popups());
-		Assert.Equal(coins, Coins());
+		Assert.Equal("", Harness.Popups());
+		Assert.Equal(coins, Harness.Coins());
 	}
 
 	[Theory]
@@ -138,8 +134,8 @@ public class PackageTests
 		Assert.NotEqual(a, bounce.transform.localScale);
 
 		Harness.Play("click OnClickPlay");
-		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Popups());
-		Assert.Equal(10, Coins());
+		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Harness.Popups());
+		Assert.Equal(10, Harness.Coins());
 	}
 
 	[Fact]
@@ -163,13 +159,13 @@ public class PackageTests
 		Boot("record_game", Game(0, 9), "wallet", Hammers);
 		PlayerPrefs.SetInt("TUTORIAL_0_9", 1);
 		PlayAndClear("click OnClickNext");
-		Assert.Equal("PackageClearPopup", Popups());
-		int coins = Coins();
+		Assert.Equal("PackageClearPopup", Harness.Popups());
+		int coins = Harness.Coins();
 		Harness.Play("wait 1");
 		Harness.Play(commands.Split('|'));
-		while (Popups() != "")
+		while (Harness.Popups() != "")
 			Harness.Play("wait 0.1");
-		Assert.Equal(coins + reward, Coins());
+		Assert.Equal(coins + reward, Harness.Coins());
 		Assert.True(DataContainer<Data.Root>.Data.packs[0].record.isClearPack);
 
 		Assert.Contains(W + "#1/icon: package_lock", Harness.Play("show"));
@@ -183,7 +179,8 @@ public class PackageTests
 	public void CloseAndBackReturnToTheMainScreen()
 	{
 		Boot();
-		Assert.StartsWith("== MainScene", Harness.Play("click OnClickPackage", "click OnClickClose", "show"));
+		Assert.Contains("== PackageScene", Harness.Play("click OnClickPackage", "show"));
+		Assert.StartsWith("== MainScene", Harness.Play("click OnClickClose", "show"));
 		Assert.StartsWith("== MainScene", Harness.Play("click OnClickPackage", "key Escape", "show"));
 	}
 
@@ -193,15 +190,15 @@ public class PackageTests
 		Boot("record_game", Game(0, 2), "wallet", Hammers);
 		AdsFreePopupHandler.PlayCount = 4;
 		PlayAndClear("click OnClickNext", "wait 1.5", "click OnClickBuy");
-		Assert.Equal("AdsFreePopup", Popups());
+		Assert.Equal("AdsFreePopup", Harness.Popups());
 		Assert.False(Scene.IsLocked);
 		Harness.Play("click OnClickClose");
-		Assert.Equal("ReadyPopup", Popups());
+		Assert.Equal("ReadyPopup", Harness.Popups());
 		Assert.False(AdsFreePopupHandler.CanShowAdsFreePopup());
 
 		Harness.Play("click OnClickPlay", "wait 4");
 		Clear("click OnClickNext", "wait 1.5");
 		Assert.Equal(1, AdsFreePopupHandler.PlayCount);
-		Assert.Equal("ReadyPopup", Popups());
+		Assert.Equal("ReadyPopup", Harness.Popups());
 	}
 }

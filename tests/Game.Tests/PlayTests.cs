@@ -6,7 +6,6 @@ public class PlayTests
 {
     static CardHandler C => CardHandler.Instance;
     static DeckHandler D => DeckHandler.Instance;
-    static int Coin => PriveLio.Wallet.GetItemCount("coin");
     static Data.LevelRecord Record => DataContainer<Data.Root>.Data.packs[0].levels[5].record;
 
     /// <summary>From the main screen: Play, then Play in the Ready popup, on pack 0 level 5 (no lessons).</summary>
@@ -15,10 +14,6 @@ public class PlayTests
         Harness.FreshSave();
         PlayerPrefs.SetInt("UPDATE_KEY", 19);
         PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":0,\"currentLevelIndex\":5}");
-        PlayerPrefs.Save();
-        Harness.Restart();
-        // a fresh program: no handlers left from an earlier run's play scene
-        Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null;
         Program.Boot();
         return Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 3", "show");
     }
@@ -46,7 +41,7 @@ public class PlayTests
     public void PlayPaysTheCostAndDealsTheBoardFaceUpWhereNothingCoversIt()
     {
         string shown = Start();
-        Assert.Equal(950, Coin);
+        Assert.Equal(950, Harness.Coins());
         Assert.Equal(5, C.GetCardCount());
         Assert.Equal(2, shown.Split('\n').Count(l => l.StartsWith("CardHandler/Card") && l.Contains("img_card: ") && !l.EndsWith("card_back")));
         Assert.All(C.CardList, c => Assert.Equal(c.GetTopCardCount() == 0, C.VisibleCardList.Contains(c) && c.IsVisible));
@@ -62,12 +57,12 @@ public class PlayTests
         {
             Tap(wrong);
             Assert.Equal(5, C.GetCardCount());
-            Assert.Equal(950, Coin);
+            Assert.Equal(950, Harness.Coins());
         }
 
         string shown = Collect();
         Assert.Equal(4, C.GetCardCount());
-        Assert.Equal(953, Coin);
+        Assert.Equal(953, Harness.Coins());
         Assert.Contains("PlayScene/comboHandler/combos0: (on)", shown);
         Assert.Contains("PlayScene/scoreHandler/progress1: filled 0.20", shown);
 
@@ -81,18 +76,18 @@ public class PlayTests
     {
         Start();
         for (int i = 0; i < 4; i++) Collect();
-        Assert.Equal(950 + 3 + 4 + 5 + 6, Coin);
+        Assert.Equal(950 + 3 + 4 + 5 + 6, Harness.Coins());
         Collect("");
-        Assert.Equal(968 + 7, Coin);
+        Assert.Equal(968 + 7, Harness.Coins());
 
         string shown = Harness.Play("wait 12", "show");
         Assert.Contains("ResultPopup/text: 130", shown);
         Assert.Contains("ResultPopup/stars2: (on)", shown);
         // the bonus (5), nine leftover draw cards (3..11 coins) and the clear (37)
-        Assert.Equal(975 + 5 + 63 + 37, Coin);
+        Assert.Equal(975 + 5 + 63 + 37, Harness.Coins());
 
         Harness.Play("click OnClickVideo", "wait 2");
-        Assert.Equal(1080 + 130, Coin);
+        Assert.Equal(1080 + 130, Harness.Coins());
 
         Harness.Play("click OnClickNext");
         Harness.Restart();
@@ -136,7 +131,10 @@ public class PlayTests
     public void SettingsInPlayLeaveThroughTheQuitQuestion(string button, string scene)
     {
         Start();
-        Assert.Contains("== PlayQuitPopup", Harness.Play("click OnClickSetting", "click " + button, "show"));
+        Harness.Play("click OnClickSetting");
+        Assert.Equal("SettingPopup", Harness.Popups());
+        Harness.Play("click " + button);
+        Assert.Equal("PlayQuitPopup", Harness.Popups());
         Assert.Contains("== PlayScene", Harness.Play("click OnClickNo", "show"));
         Assert.Contains(scene, Harness.Play("click OnClickSetting", "click " + button, "click OnClickYes", "wait 1", "show"));
     }

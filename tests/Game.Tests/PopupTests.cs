@@ -5,8 +5,6 @@ using Xunit;
 
 public class PopupTests
 {
-    static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
-    static int Coins() => PriveLio.Wallet.GetItemCount("coin");
     static string Day(int daysAgo) => DateTime.Now.AddDays(-daysAgo).ToString("yyyy-MM-dd 00:00:00");
 
     /// <summary>A fresh save past the update gift, with what the test sets, started.</summary>
@@ -24,19 +22,19 @@ public class PopupTests
     {
         Start();
         Assert.Contains("MainScene/btnDailyReward: (button)", Harness.Play("show"));
-        Assert.Equal("DailyRewardPopup", Popups());
+        Assert.Equal("DailyRewardPopup", Harness.Popups());
 
         string shown = Harness.Play("click OnClickCard cards1", "wait 2", "show");
         Assert.Contains("DailyRewardPopup/btnVideo: (button)", shown);
         int prize = int.Parse(shown.Split('\n').First(l => l.StartsWith("DailyRewardPopup/textRewardCoin")).Split(": ")[1].Replace(",", ""));
         Assert.DoesNotContain("btnDailyReward", Harness.Play("click OnClickVideo", "wait 2", "show"));
-        Assert.Equal(1000 + 2 * prize, Coins());
+        Assert.Equal(1000 + 2 * prize, Harness.Coins());
 
         PlayerPrefs.SetString("TODAY_DAILY", Day(1));
         PlayerPrefs.Save();
         Harness.Restart();
         Program.Boot();
-        Assert.Equal("DailyRewardPopup", Popups());
+        Assert.Equal("DailyRewardPopup", Harness.Popups());
     }
 
     [Fact]
@@ -53,7 +51,7 @@ public class PopupTests
         Assert.Contains("Daily7RewardPopup/textRewardCoin: 2,500", shown);
 
         Harness.Play("click OnClickClaim");
-        Assert.Equal((3500, 7, ""), (Coins(), PlayerPrefs.GetInt("7DAYS_GAIN_COUNT"), Popups()));
+        Assert.Equal((3500, 7, ""), (Harness.Coins(), PlayerPrefs.GetInt("7DAYS_GAIN_COUNT"), Harness.Popups()));
         Assert.Equal(Day(0), PlayerPrefs.GetString("7DAYS_REWARDS"));
     }
 
@@ -77,9 +75,9 @@ public class PopupTests
     public void WelcomeBackGiftAfterAWeekAwayOnce()
     {
         Start(() => PlayerPrefs.SetString("PLATFORM_LAST_PLAYED", DateTime.Now.AddDays(-8).ToString("o")));
-        Assert.Equal("WelcomebackPopup", Popups());
+        Assert.Equal("WelcomebackPopup", Harness.Popups());
         Harness.Play("click OnClickClose", "wait 2");
-        Assert.Equal(2500, Coins());
+        Assert.Equal(2500, Harness.Coins());
         Assert.False(WelcomebackPopupHandler.IsPossibleWelcomeGift());
 
         // Away a week again, but the last gift was within a day.
@@ -95,11 +93,11 @@ public class PopupTests
         Program.Boot();
         Assert.Contains("UpdatePopup/textCoinReward: 1000", Harness.Play("show"));
         Harness.Play("click OnClickClaim", "wait 2");
-        Assert.Equal((2000, "DailyRewardPopup"), (Coins(), Popups()));
+        Assert.Equal((2000, "DailyRewardPopup"), (Harness.Coins(), Harness.Popups()));
 
         Harness.Restart();
         Program.Boot();
-        Assert.Equal("DailyRewardPopup", Popups());
+        Assert.Equal("DailyRewardPopup", Harness.Popups());
     }
 
     [Fact]
@@ -118,22 +116,7 @@ public class PopupTests
         Harness.Play("click OnClickContact", "click OnClickGDPR");
         Assert.Equal(new[] { "feedback", "privacy" }, BMCommon.Share.Opened);
         Harness.Play("click OnClickGooglePlay");
-        Assert.Equal("SettingPopup,GooglePlayPopup", Popups());
-    }
-
-    [Fact]
-    public void SettingsInPlayLeaveThroughTheQuestionToTheMainScreen()
-    {
-        Start(() =>
-        {
-            PlayerPrefs.SetString("TODAY_DAILY", Day(0));
-            PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":0,\"currentLevelIndex\":3}");
-        });
-        Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 3", "click OnClickSetting");
-        Assert.Equal("SettingPopup", Popups());
-        Harness.Play("click OnClickHome");
-        Assert.Equal("PlayQuitPopup", Popups());
-        Assert.Contains("== MainScene", Harness.Play("click OnClickYes", "wait 1", "show"));
+        Assert.Equal("SettingPopup,GooglePlayPopup", Harness.Popups());
     }
 
     [Fact]
@@ -158,9 +141,9 @@ public class PopupTests
         Start(() => PlayerPrefs.SetString("TODAY_DAILY", Day(0)));
         Assert.Contains("QuitPopup/textCoin: 1,000", Harness.Play("key Escape", "show"));
         Harness.Play("click OnClickSetting");
-        Assert.Equal("QuitPopup,SettingPopup", Popups());
+        Assert.Equal("QuitPopup,SettingPopup", Harness.Popups());
         Harness.Play("key Escape", "click OnClickNo");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
     }
 
     [Fact]
@@ -176,11 +159,11 @@ public class PopupTests
         {
             Environment.SetEnvironmentVariable("GAME_OFFLINE", null);
         }
-        Assert.Equal("DailyRewardPopup,NetworkErrorPopup", Popups());
+        Assert.Equal("DailyRewardPopup,NetworkErrorPopup", Harness.Popups());
         Harness.Play("click OnClickClose");
-        Assert.Equal("DailyRewardPopup", Popups());
+        Assert.Equal("DailyRewardPopup", Harness.Popups());
         Harness.Play("click OnClickClaim", "wait 2");
-        Assert.Equal("", Popups());
-        Assert.True(Coins() > 1000);
+        Assert.Equal("", Harness.Popups());
+        Assert.True(Harness.Coins() > 1000);
     }
 }

@@ -9,17 +9,10 @@ public class QuestTests
     static QuestManager Quests => QuestManager.Instance;
     static QuestData Quest(string category, int number) => Quests.Quests[category][number - 1];
 
-    static void AtMain()
-    {
-        Harness.FreshSave();
-        Program.Boot();
-        Harness.Play("click OnClickClose", "click OnClickClose");
-    }
-
     [Fact]
     public void TheQuestBadgeOnTheMainAndPackageScreensShowsWhenAQuestCanBeClaimed()
     {
-        AtMain();
+        Harness.AtMain();
         Assert.DoesNotContain("questBadge", Harness.Play("show"));
 
         Quests.UpdatePlayCountQuest();
@@ -31,7 +24,7 @@ public class QuestTests
     [Fact]
     public void ClaimingAQuestPaysItsCoinsFliesTheCoinAndMovesTheRowDown()
     {
-        AtMain();
+        Harness.AtMain();
         Quests.UpdatePlayCountQuest();
         Quests.UpdatePlayCountQuest();
         var shown = Harness.Play("click OnClickQuest", "show");
@@ -54,7 +47,7 @@ public class QuestTests
     [Fact]
     public void EachDayTheGameIsStartedOnCountsOnceForTheVisitDayQuests()
     {
-        AtMain();
+        Harness.AtMain();
         Harness.Restart();
         Program.Boot();
         Assert.Equal(1, Quests.GetCount("visitday"));
@@ -69,7 +62,7 @@ public class QuestTests
     [Fact]
     public void PlayingLevelsMovesTheMatchingQuests()
     {
-        AtMain();
+        Harness.AtMain();
         Harness.Play("click OnClickPlay", "click OnClickPlay");
         Assert.Equal(1, Quests.GetCount("playcount"));
 
@@ -89,7 +82,7 @@ public class QuestTests
     [Fact]
     public void TheGamesPopupSignsInAndOutOpensAchievementsAndLeaderboardAndCompletedQuestsAreReported()
     {
-        AtMain();
+        Harness.AtMain();
         Harness.Play("click OnClickSetting", "click OnClickGooglePlay");
         Assert.Contains("signText: Sign out", Harness.Play("click OnClickSign", "show"));
         Harness.Play("click OnClickAchievement", "click OnClickLeaderBoard");

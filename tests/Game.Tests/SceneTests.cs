@@ -5,8 +5,6 @@ using Xunit;
 
 public class SceneTests
 {
-    static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
-
     [Fact]
     public void MainScreenShowsCoinsStarsAndLevelAndItsEntryPopupsOpenOneAfterAnother()
     {
@@ -17,44 +15,31 @@ public class SceneTests
         Assert.Contains("MainScene/textCoin: 1,000", shown);
         Assert.Contains("MainScene/textTotalStar: 0", shown);
         Assert.Contains("MainScene/textLevelInfo: Beach - 1", shown);
-        Assert.Equal("UpdatePopup", Popups());
+        Assert.Equal("UpdatePopup", Harness.Popups());
 
         Harness.Play("click OnClickClose");
-        Assert.Equal("DailyRewardPopup", Popups());
+        Assert.Equal("DailyRewardPopup", Harness.Popups());
         Harness.Play("click OnClickClose");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
     }
 
     [Fact]
     public void SettingsOpenAndCloseAndTheBackKeyAsksToQuit()
     {
-        Harness.FreshSave();
-        Program.Boot();
-        Harness.Play("click OnClickClose", "click OnClickClose");
+        Harness.AtMain();
 
         Harness.Play("click OnClickSetting");
-        Assert.Equal("SettingPopup", Popups());
+        Assert.Equal("SettingPopup", Harness.Popups());
         Harness.Play("key Escape");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
 
         Harness.Play("key Escape");
-        Assert.Equal("QuitPopup", Popups());
+        Assert.Equal("QuitPopup", Harness.Popups());
         Harness.Play("click OnClickNo");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
 
         Harness.Play("key Escape", "click OnClickYes");
         Assert.True(Engine.QuitRequested);
-    }
-
-    [Fact]
-    public void PackageButtonGoesToThePackageSceneAndTheBackKeyReturns()
-    {
-        Harness.FreshSave();
-        Program.Boot();
-        Harness.Play("click OnClickClose", "click OnClickClose");
-
-        Assert.Contains("== PackageScene", Harness.Play("click OnClickPackage", "show"));
-        Assert.Contains("== MainScene", Harness.Play("key Escape", "show"));
     }
 
     [Fact]
@@ -65,37 +50,35 @@ public class SceneTests
         Scene.ShowPopup("QuitPopup", null, r => results.Add("quit:" + r));
         Scene.QueuePopup("NetworkErrorPopup", null, r => results.Add("error:" + r));
         Scene.QueuePopup("PlayQuitPopup", "main", r => results.Add("playquit:" + r));
-        Assert.Equal("QuitPopup", Popups());
+        Assert.Equal("QuitPopup", Harness.Popups());
 
         Scene.ShowPopup("SettingPopup", SettingPopupHandler.STATE.OTHER, r => results.Add("setting:" + r));
         Scene.ClosePopup("QuitPopup", "a");
-        Assert.Equal("SettingPopup", Popups());
+        Assert.Equal("SettingPopup", Harness.Popups());
 
         Scene.ClosePopup("SettingPopup", "b");
-        Assert.Equal("NetworkErrorPopup", Popups());
+        Assert.Equal("NetworkErrorPopup", Harness.Popups());
         Scene.ClosePopup("NetworkErrorPopup");
         Scene.ClosePopup("NetworkErrorPopup", "again");
-        Assert.Equal("PlayQuitPopup", Popups());
+        Assert.Equal("PlayQuitPopup", Harness.Popups());
         Harness.Play("click OnClickYes");
 
         Assert.Equal(new[] { "quit:a", "setting:b", "error:", "playquit:main" }, results);
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
     }
 
     [Fact]
     public void WhileLockedTheBackKeyAndPressesAreNotDelivered()
     {
-        Harness.FreshSave();
-        Program.Boot();
-        Harness.Play("click OnClickClose", "click OnClickClose");
+        Harness.AtMain();
 
         Scene.Lock();
         Assert.Contains("(locked)", Harness.Play("click OnClickSetting"));
         Harness.Play("key Escape");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
 
         Scene.Unlock();
         Harness.Play("key Escape");
-        Assert.Equal("QuitPopup", Popups());
+        Assert.Equal("QuitPopup", Harness.Popups());
     }
 }

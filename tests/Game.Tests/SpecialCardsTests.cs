@@ -9,18 +9,17 @@ public class SpecialCardsTests
 {
     static List<Card> Board => CardHandler.Instance.CardList;
     static Card Ability(Card.CARD_ABILITY a) => Board.FirstOrDefault(c => c.CardAbility == (int)a);
-    static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
 
     /// <summary>Level 2-(level+1) from the main screen's play button, with boosters picked on the Ready popup.</summary>
     static void Enter(int level, string boosters = "", params string[] ready)
     {
-        Harness.FreshSave();
-        Card.OnMouseDownEvent = Card.OnMouseDownEventForItem = null; // a scene left by a reset stays subscribed
-        PlayerPrefs.SetInt("TUTORIAL_joker", 1);
-        PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":1,\"currentLevelIndex\":" + level + "}");
-        foreach (var booster in boosters.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)) Wallet.Gain(booster, 1, "test");
-        Program.Boot();
-        Harness.Play("click OnClickClose", "click OnClickClose", "click OnClickPlay");
+        Harness.AtMain(() =>
+        {
+            PlayerPrefs.SetInt("TUTORIAL_joker", 1);
+            PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":1,\"currentLevelIndex\":" + level + "}");
+            foreach (var booster in boosters.Split(' ', System.StringSplitOptions.RemoveEmptyEntries)) Wallet.Gain(booster, 1, "test");
+        });
+        Harness.Play("click OnClickPlay");
         Harness.Play(ready);
         Harness.Play("click OnClickPlay", "wait 3");
     }
@@ -134,7 +133,7 @@ public class SpecialCardsTests
         Assert.Contains("\"hammer\":0,\"wave\":0", PlayerPrefs.GetString("wallet"));
         int coins = Wallet.GetItemCount("coin");
         Harness.Play("click OnClickHammerItem");
-        Assert.Equal("BoosterPopup", Popups());
+        Assert.Equal("BoosterPopup", Harness.Popups());
         Harness.Play("click OnClickClose");
         Assert.Equal(PlaySceneHandler.ITEM.NONE, PlaySceneHandler.UsingItem);
         Harness.Play("click OnClickHammerItem", "click OnClickBuy");
@@ -143,7 +142,7 @@ public class SpecialCardsTests
         Harness.Play("click OnClickHammerItem", "click OnClickWaveItem", "click OnClickVideo");
         Assert.Equal(1, Wallet.GetItemCount("wave"));
         Harness.Play("click OnClickJokerItem btnJoker", "key Escape");
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
         Assert.Equal(0, Wallet.GetItemCount("joker"));
     }
 

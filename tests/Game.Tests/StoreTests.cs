@@ -7,8 +7,6 @@ using Xunit;
 
 public class StoreTests
 {
-    static string Popups() => string.Join(",", Engine.Roots.Where(r => r.GetComponent<IPopupWnd>() != null).Select(r => r.name));
-
     /// <summary>A new run on the main screen past the update and daily popups.</summary>
     static void Run(Action save = null)
     {
@@ -51,7 +49,7 @@ public class StoreTests
         Assert.Equal(1000, Wallet.GetItemCount("coin"));
         Assert.False(PriveLio.Store.UncleBill.IsRich);
         Assert.False(Scene.IsLocked);
-        Assert.Equal("StorePopup", Popups());
+        Assert.Equal("StorePopup", Harness.Popups());
     }
 
     [Fact]
@@ -76,30 +74,30 @@ public class StoreTests
     {
         Fresh(() => PlayerPrefs.SetString("wallet", "{\"coin\":0}"));
         Harness.Play("click OnClickPlay", "click OnClickPlay");
-        Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Popups());
+        Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Harness.Popups());
         Harness.Play("click OnClickClose", "click OnClickClose", "click OnClickPlay");
-        Assert.Equal("ReadyPopup,StorePopup", Popups());
+        Assert.Equal("ReadyPopup,StorePopup", Harness.Popups());
     }
 
     [Fact]
     public void FirstOfferShowsTwiceADayInItsWindowAndItsButtonLastsTheWindow()
     {
         Fresh(() => PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, DateTime.Now.AddHours(6).ToString()));
-        Assert.Equal("FirstOfferPopup", Popups());
+        Assert.Equal("FirstOfferPopup", Harness.Popups());
         Harness.Play("click OnClickBuy", "click OnClickClose");
         Assert.Contains("PackageScene/btnFirstOfferSale", Harness.Play("click OnClickPackage", "show"));
 
         Run();
-        Assert.Equal("FirstOfferPopup", Popups());
+        Assert.Equal("FirstOfferPopup", Harness.Popups());
         Run();
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
         Assert.Contains("MainScene/btnFirstOfferSale", Harness.Play("show"));
 
         Run(() => PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, DateTime.Now.AddDays(-2).ToString()));
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
         Assert.DoesNotContain("btnFirstOfferSale", Harness.Play("show"));
         Run(() => PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, DateTime.Now.AddDays(-8).ToString()));
-        Assert.Equal("FirstOfferPopup", Popups());
+        Assert.Equal("FirstOfferPopup", Harness.Popups());
     }
 
     [Fact]
@@ -120,12 +118,12 @@ public class StoreTests
     public void WeekendButtonLastsTheStoredSaleAndANewInstallGetsNoSale()
     {
         Fresh(() => PlayerPrefs.SetString(WeekendSalePopupHandler.WEEKENDSALE_END_DAY, DateTime.Now.AddDays(1).ToString("yyyy/MM/dd 00:00:00")));
-        Assert.Equal("", Popups());
+        Assert.Equal("", Harness.Popups());
         Assert.Empty(LocalPushNotification.Registered);
         var shown = Harness.Play("show", "click OnClickWeekendSale", "click OnClickBuy weekendpack", "show");
         Assert.Contains("MainScene/btnWeekendSale", shown);
         Assert.Contains("WeekendSalePopup/weekendpackPrice: $ 4.99", shown);
-        Assert.Equal("WeekendSalePopup", Popups());
+        Assert.Equal("WeekendSalePopup", Harness.Popups());
         Assert.Equal(0, Wallet.GetItemCount("hammer"));
 
         Run(() => PlayerPrefs.SetString(WeekendSalePopupHandler.WEEKENDSALE_END_DAY, DateTime.Now.AddDays(-1).ToString("yyyy/MM/dd 00:00:00")));
@@ -137,7 +135,7 @@ public class StoreTests
     {
         Fresh();
         Harness.Play("click OnClickStore", "click OnClickRestore", "click OnClickOK");
-        Assert.Equal("StorePopup", Popups());
+        Assert.Equal("StorePopup", Harness.Popups());
         Assert.False(Scene.IsLocked);
         Assert.Equal(1000, Wallet.GetItemCount("coin"));
     }

@@ -16,9 +16,6 @@ public class TutorialTests
 
     static string Replay()
     {
-        // A fresh run starts with no card handlers; Restart drops scenes without leaving them.
-        Card.OnMouseDownEvent = null;
-        Card.OnMouseDownEventForItem = null;
         Program.Boot();
         return Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 4", "show");
     }
