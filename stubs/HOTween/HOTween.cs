@@ -21,25 +21,26 @@ namespace Holoville.HOTween
 
         static Tweener Create(object target, float duration, TweenParms parms, bool isFrom)
         {
-            EnsureRunner();
-            var tween = new Tweener(target, duration, parms, isFrom) { playing = true };
-            Add(tween);
+            var tween = new Tweener(target, duration, parms, isFrom);
+            tween.Play();
             return tween;
         }
 
         /// <summary>Jumps every tween and sequence with this id to its end, firing what it passes; returns how many.</summary>
-        public static int Complete(string id) => ForEach(t => id != null && t.id == id, true);
+        public static int Complete(string id) => ForEach(Matching(id), true);
 
         /// <summary>Jumps every tween on this target (and every sequence holding one) to its end; returns how many.</summary>
-        public static int Complete(object target) =>
-            target is string id ? Complete(id) : ForEach(t => target != null && t.HasTarget(target), true);
+        public static int Complete(object target) => ForEach(Matching(target), true);
 
         /// <summary>Stops every tween and sequence with this id where it is, firing nothing; returns how many.</summary>
-        public static int Kill(string id) => ForEach(t => id != null && t.id == id, false);
+        public static int Kill(string id) => ForEach(Matching(id), false);
 
         /// <summary>Stops every tween on this target (and every sequence holding one), firing nothing; returns how many.</summary>
-        public static int Kill(object target) =>
-            target is string id ? Kill(id) : ForEach(t => target != null && t.HasTarget(target), false);
+        public static int Kill(object target) => ForEach(Matching(target), false);
+
+        /// <summary>A string matches the tweens and sequences with that id; anything else, those on it as a target.</summary>
+        static System.Predicate<TweenComponent> Matching(object idOrTarget) =>
+            idOrTarget is string id ? t => t.id == id : t => idOrTarget != null && t.HasTarget(idOrTarget);
 
         static int ForEach(System.Predicate<TweenComponent> match, bool complete)
         {

@@ -79,9 +79,7 @@ namespace UnityEngine
             }
         }
 
-        static List<MonoBehaviour> ActiveBehaviours() =>
-            AllObjects().ToList().Where(g => g.activeInHierarchy)
-                .SelectMany(g => g.components.OfType<MonoBehaviour>()).Where(b => b.isEnabled && !b.destroyed).ToList();
+        static List<MonoBehaviour> ActiveBehaviours() => Object.FindObjectsOfType<MonoBehaviour>().Where(b => b.isEnabled).ToList();
 
         internal static void ChangeActive(GameObject g, bool active)
         {
@@ -122,6 +120,12 @@ namespace UnityEngine
         static void Disable(Component c)
         {
             if (c is MonoBehaviour m) Coroutines.StopAll(m);
+            SendOnDisable(c);
+        }
+
+        /// <summary>OnDisable, to a component that was sent OnEnable.</summary>
+        static void SendOnDisable(Component c)
+        {
             if (!c.enabledCalled) return;
             c.enabledCalled = false;
             Call(c, "OnDisable");
@@ -130,11 +134,7 @@ namespace UnityEngine
         internal static void EnabledChanged(Behaviour b)
         {
             if (b.isEnabled) Awaken(b);
-            else if (b.enabledCalled)
-            {
-                b.enabledCalled = false;
-                Call(b, "OnDisable");
-            }
+            else SendOnDisable(b);
         }
 
         internal static void DestroyLater(Object obj, float time) => delayedDestroys.Add((obj, time));
@@ -152,8 +152,7 @@ namespace UnityEngine
             else if (obj is Component c && !(obj is Transform))
             {
                 Disable(c);
-                if (c.awoken) Call(c, "OnDestroy");
-                c.destroyed = true;
+                Teardown(c);
                 c.go.components.Remove(c);
             }
             else obj.destroyed = true;
@@ -165,10 +164,16 @@ namespace UnityEngine
             foreach (var c in g.components.ToArray())
             {
                 if (c is MonoBehaviour m) Coroutines.StopAll(m);
-                if (c.awoken && !c.destroyed) Call(c, "OnDestroy");
-                c.destroyed = true;
+                if (!c.destroyed) Teardown(c);
             }
             g.destroyed = true;
+        }
+
+        /// <summary>OnDestroy, to a component that was sent Awake; then it counts as destroyed.</summary>
+        static void Teardown(Component c)
+        {
+            if (c.awoken) Call(c, "OnDestroy");
+            c.destroyed = true;
         }
 
         /// <summary>The named instance method, public or not, declared on the type or a base type.</summary>

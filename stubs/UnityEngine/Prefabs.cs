@@ -126,9 +126,12 @@ namespace UnityEngine
             const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
             for (var t = type; t != null && t != typeof(MonoBehaviour) && t != typeof(Component); t = t.BaseType)
                 foreach (var f in t.GetFields(flags))
-                    if (!f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute)))
-                        yield return f;
+                    if (IsSerialized(f)) yield return f;
         }
+
+        /// <summary>A field the engine saves: public or [SerializeField], not readonly, not [NonSerialized].</summary>
+        static bool IsSerialized(FieldInfo f) =>
+            !f.IsInitOnly && (f.IsPublic || f.IsDefined(typeof(SerializeField))) && !f.IsDefined(typeof(NonSerializedAttribute));
 
         static bool IsEngineObject(Type t) => typeof(Object).IsAssignableFrom(t);
 
@@ -239,12 +242,7 @@ namespace UnityEngine
                 g.Attach(copy);
                 map[c] = copy;
             }
-            foreach (var child in source.tr.children)
-            {
-                var childCopy = CopyTree(child.gameObject, map);
-                childCopy.tr.parentT = g.tr;
-                g.tr.children.Add(childCopy.tr);
-            }
+            foreach (var child in source.tr.children) CopyTree(child.gameObject, map).tr.SetParent(g.tr, false);
             return g;
         }
 
@@ -261,7 +259,7 @@ namespace UnityEngine
                 foreach (var f in t.GetFields(flags))
                 {
                     if (typeof(Delegate).IsAssignableFrom(f.FieldType)) continue;
-                    if (!engineType && (!SerializedFields(t).Contains(f) || f.FieldType.IsInterface
+                    if (!engineType && (!IsSerialized(f) || f.FieldType.IsInterface
                         || (f.FieldType.IsAbstract && !IsEngineObject(f.FieldType)))) continue;
                     f.SetValue(to, CopyValue(f.GetValue(from), map));
                 }

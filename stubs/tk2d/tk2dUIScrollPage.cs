@@ -4,7 +4,6 @@
 // component's OnChangedPage and OnUpdatePage(tk2dUIScrollPage, GameObject page, int pageIndex).
 using System;
 using System.Linq;
-using System.Reflection;
 using UnityEngine;
 
 public class tk2dUIScrollPage : MonoBehaviour
@@ -23,8 +22,10 @@ public class tk2dUIScrollPage : MonoBehaviour
         int target = Mathf.Clamp(index, 0, Mathf.Max(0, PageCount - 1));
         if (target == pageIndex) return;
         pageIndex = target;
-        Notify("OnChangedPage");
-        Notify("OnUpdatePage");
+        var listener = FindListener();
+        if (listener == null) return;
+        Notify(listener, "OnChangedPage");
+        Notify(listener, "OnUpdatePage");
     }
 
     public void GoToNextPage()
@@ -37,21 +38,12 @@ public class tk2dUIScrollPage : MonoBehaviour
         ChangePage(pageIndex - 1, true);
     }
 
-    void Notify(string methodName)
+    void Notify(Component listener, string methodName)
     {
-        var listener = FindListener();
-        if (listener == null) return;
         var method = listener.GetType().GetMethod(methodName, new[] { typeof(tk2dUIScrollPage), typeof(GameObject), typeof(int) });
         if (method == null) return;
         var page = pageIndex < PageCount ? pages[pageIndex] : null;
-        try
-        {
-            method.Invoke(listener, new object[] { this, page, pageIndex });
-        }
-        catch (TargetInvocationException e)
-        {
-            Debug.LogException(e.InnerException);
-        }
+        Engine.Invoke(listener, method, new object[] { this, page, pageIndex });
     }
 
     Component FindListener()
