@@ -16,8 +16,6 @@ namespace Billing
         public static readonly List<string> Asked = new List<string>();
         /// <summary>The products paid for (what a restore gives back).</summary>
         public static readonly List<string> Paid = new List<string>();
-        /// <summary>Each opening of the game's store page: "review" or "page".</summary>
-        public static readonly List<string> PagesOpened = new List<string>();
 
         public static void Purchase(string productId, Action<bool> onDone)
         {
@@ -35,8 +33,7 @@ namespace Billing
 
         public static void OpenStorePage(bool review)
         {
-            PagesOpened.Add(review ? "review" : "page");
-            UnityEngine.Debug.Log("billing: store page opened (" + PagesOpened[PagesOpened.Count - 1] + ")");
+            UnityEngine.Debug.Log("billing: store page opened (" + (review ? "review" : "page") + ")");
         }
     }
 }

@@ -114,21 +114,12 @@ namespace Holoville.HOTween
                 case Vector3 a:
                     Set(Vector3.LerpUnclamped(a, (Vector3)to, t));
                     break;
-                case Vector2 a:
-                {
-                    var b = (Vector2)to;
-                    Set(new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t));
-                    break;
-                }
                 case Color a:
                 {
                     var b = (Color)to;
                     Set(new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t));
                     break;
                 }
-                case Quaternion a:
-                    Set(Quaternion.Slerp(a, (Quaternion)to, t));
-                    break;
                 default:
                     Set(t >= 1f ? to : from);
                     break;

@@ -1,6 +1,6 @@
 // Stand-in for the game engine's (Unity's) built-in components and assets: an orthographic Camera
 // with world/screen conversion, Renderers whose bounds are a unit quad under their transform,
-// Material, blank Texture, Animator (no animation is played: triggers are recorded), colliders, and
+// Material, blank Texture, Animator (no animation is played: triggers are ignored), colliders, and
 // the Social API (handing on to the games sign-in stand-in, stubs/GamesSignIn).
 using System;
 using System.Collections.Generic;
@@ -105,14 +105,13 @@ namespace UnityEngine
         public float length { get; set; }
     }
 
-    /// <summary>Plays nothing: the triggers set are recorded, and every state is of length 0.</summary>
+    /// <summary>Plays nothing: triggers are ignored, and every state is of length 0.</summary>
     public class Animator : Behaviour
     {
-        public readonly HashSet<string> triggers = new HashSet<string>();
         public float speed { get; set; } = 1f;
         public RuntimeAnimatorController runtimeAnimatorController { get; set; } = new RuntimeAnimatorController();
-        public void SetTrigger(string name) => triggers.Add(name);
-        public void ResetTrigger(string name) => triggers.Remove(name);
+        public void SetTrigger(string name) { }
+        public void ResetTrigger(string name) { }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => new AnimatorStateInfo();
     }
 }

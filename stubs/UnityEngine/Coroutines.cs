@@ -62,12 +62,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal static IEnumerator Delayed(float seconds, Action action)
-        {
-            yield return new WaitForSeconds(seconds);
-            action();
-        }
-
         static void Finish(Coroutine c)
         {
             c.done = true;

@@ -61,13 +61,6 @@ namespace UnityEngine
             Input.EndFrame();
         }
 
-        /// <summary>Runs frames for that much game time.</summary>
-        public static void Run(float seconds)
-        {
-            int frames = Mathf.Max(1, Mathf.RoundToInt(seconds / Time.deltaTime));
-            for (int i = 0; i < frames && !QuitRequested; i++) Frame();
-        }
-
         internal static IEnumerable<GameObject> AllObjects()
         {
             var stack = new Stack<GameObject>(roots.AsEnumerable().Reverse());
@@ -211,23 +204,13 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime => 1f / 60f;
-        public static float unscaledDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
-        public static float time { get; private set; }
-        public static float realtimeSinceStartup => time;
+        public static float time => frameCount * deltaTime;
         public static int frameCount { get; private set; }
 
-        internal static void Advance()
-        {
-            frameCount++;
-            time = frameCount * deltaTime;
-        }
+        internal static void Advance() => frameCount++;
 
-        internal static void Reset()
-        {
-            frameCount = 0;
-            time = 0;
-        }
+        internal static void Reset() => frameCount = 0;
     }
 }

@@ -243,9 +243,6 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => Coroutines.Stop(this, methodName);
         public void StopAllCoroutines() => Coroutines.StopAll(this);
 
-        public void Invoke(string methodName, float time) =>
-            StartCoroutine(Coroutines.Delayed(time, () => SendMessage(methodName)));
-
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -288,9 +285,6 @@ namespace UnityEngine
             this.rotation = rotation;
         }
 
-        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
-        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
-
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root => parentT == null ? this : parentT.root;
         public int childCount => children.Count;
@@ -306,14 +300,6 @@ namespace UnityEngine
                 if (t == null) return null;
             }
             return t;
-        }
-
-        public void SetAsLastSibling()
-        {
-            var list = parentT != null ? parentT.children : null;
-            if (list == null) return;
-            list.Remove(this);
-            list.Add(this);
         }
 
         public void SetParent(Transform p) => SetParent(p, true);

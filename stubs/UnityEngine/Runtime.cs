@@ -187,8 +187,6 @@ namespace UnityEngine
             Data.strings.Remove(key);
         }
 
-        public static void DeleteAll() => store = new Store();
-
         public static void Save() =>
             File.WriteAllText(FilePath, JsonSerializer.Serialize(Data, new JsonSerializerOptions { WriteIndented = true }));
     }
