@@ -508,7 +508,7 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     /// <summary>
     /// Flies a pooled coin trail along a curve from start to goal, 5 units nearer in z, then
-    /// returns it to the pool, refreshes the coin text and runs _OnComplete.
+    /// returns it to the pool, runs _OnComplete (which pays the prize) and refreshes the coin text.
     /// </summary>
     private void ClaimAnimation( Action _OnComplete )
     {
@@ -532,12 +532,12 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                                                 .OnComplete( () =>
                                                             {
                                                                 BMPool.Abandon( trail );
-                                                                PlaySceneHandler.UpdateCoin(textCoin);
 
                                                                 if( _OnComplete != null )
                                                                 {
                                                                     _OnComplete();
                                                                 }
+                                                                PlaySceneHandler.UpdateCoin(textCoin);
                                                             } );
         HOTween.To( trail.transform, 1f, tween1Parms );
     }

@@ -176,12 +176,16 @@ public class Deck : BMRecycler
 
         if(deckType == DECKTYPE.JOKER)
         {
+            isJoker = true;
             img_card.SetSprite("card_joker");
+            cardShine.SetActive(true);
         }
         else
         {
+            isJoker = false;
             string spriteName = string.Format("{0}{1}", CardNumber, CardShape);
             img_card.SetSprite(spriteName);
+            cardShine.SetActive(false);
         }
     }
 

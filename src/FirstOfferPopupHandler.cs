@@ -6,6 +6,7 @@ using Holoville.HOTween;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using TMPro;
 using UnityEngine;
 
@@ -74,29 +75,29 @@ public class FirstOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         // ended, so reopening during a sale does not extend it.
         if (!string.IsNullOrEmpty(endDayKey))
         {
-            DateTime endDay = DateTime.Parse(endDayKey);
+            DateTime endDay = DateTime.Parse(endDayKey, CultureInfo.InvariantCulture);
             //시간이 지났으면 지금부터 설정
             if(endDay < DateTime.Now)
-                PlayerPrefs.SetString(FIRST_OFFER_END_DAY, DateTime.Now.AddHours(12).ToString());
+                PlayerPrefs.SetString(FIRST_OFFER_END_DAY, DateTime.Now.AddHours(12).ToString(CultureInfo.InvariantCulture));
         }
         else
         {
-            PlayerPrefs.SetString(FIRST_OFFER_END_DAY, DateTime.Now.AddHours(12).ToString());
+            PlayerPrefs.SetString(FIRST_OFFER_END_DAY, DateTime.Now.AddHours(12).ToString(CultureInfo.InvariantCulture));
         }
 
         if (!PlayerPrefs.HasKey(ONEDAY_SHOW_COUNT_DATE))
         {
-            PlayerPrefs.SetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString());
+            PlayerPrefs.SetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString(CultureInfo.InvariantCulture));
         }
         else
         {
-            DateTime prevDate = DateTime.Parse(PlayerPrefs.GetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString()));
+            DateTime prevDate = DateTime.Parse(PlayerPrefs.GetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString(CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
             DateTime now = DateTime.Now;
 
             //하루가 지났으면 횟수 초기화
             if ((now - prevDate).Days > 0)
             {
-                PlayerPrefs.SetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString());
+                PlayerPrefs.SetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString(CultureInfo.InvariantCulture));
                 PlayerPrefs.SetInt(ONEDAY_SHOW_COUNT, 0);
             }
         }
@@ -236,17 +237,17 @@ public class FirstOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         if (!string.IsNullOrEmpty(endDayKey))
         {
-            DateTime offerTime = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY));
+            DateTime offerTime = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY), CultureInfo.InvariantCulture);
 
             DateTime now = DateTime.Now;
 
             //판매 기간 중
             if(offerTime > now)
             {
-                string dateKey = PlayerPrefs.GetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString());
+                string dateKey = PlayerPrefs.GetString(ONEDAY_SHOW_COUNT_DATE, DateTime.Now.ToString(CultureInfo.InvariantCulture));
                 int showCount = PlayerPrefs.GetInt(ONEDAY_SHOW_COUNT, 0);
 
-                DateTime showCountDate = DateTime.Parse(dateKey);
+                DateTime showCountDate = DateTime.Parse(dateKey, CultureInfo.InvariantCulture);
                 // During a sale, at most 2 openings per count window.
                 if ((now - showCountDate).Days <= 0 && showCount >= 2)
                 {
@@ -285,7 +286,7 @@ public class FirstOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         if (!string.IsNullOrEmpty(endDayKey))
         {
-            DateTime endDay = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY));
+            DateTime endDay = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY), CultureInfo.InvariantCulture);
 
             DateTime now = DateTime.Now;
 
@@ -304,7 +305,7 @@ public class FirstOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     /// <returns></returns>
     private IEnumerator CoTime()
     {
-        DateTime endDay = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY));
+        DateTime endDay = DateTime.Parse(PlayerPrefs.GetString(FIRST_OFFER_END_DAY), CultureInfo.InvariantCulture);
 
         TimeSpan span = endDay - DateTime.Now;
         // Only Hours are shown, which is enough because a window is never longer than 12 hours.

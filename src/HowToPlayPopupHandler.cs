@@ -87,8 +87,8 @@ public class HowToPlayPopupHandler : MonoBehaviour, IPopupWnd, IScrollPage, IHan
         // The counter is one based, for example "1/4" on the first page.
         pageInfo.text = string.Format("{0}/{1}", scrollpage.PageIndex + 1, scrollpage.PageCount);
 
-        // Only the first and last pages set the arrow alpha and title; middle pages keep the
-        // colours and title from the last edge page shown.
+        // The first and last pages dim the arrow that leads nowhere and set the title; middle pages
+        // light both arrows and keep the title from the last edge page shown.
         if(scrollpage.PageIndex <= 0)
         {   
             Color colorHalf = Color.white;
@@ -108,6 +108,11 @@ public class HowToPlayPopupHandler : MonoBehaviour, IPopupWnd, IScrollPage, IHan
             arrows[1].color = Color.white;
 
             title.text = LocalizationManager.Instance.GetString("help_hazard");
+        }
+        else
+        {
+            arrows[0].color = Color.white;
+            arrows[1].color = Color.white;
         }
     }
 }

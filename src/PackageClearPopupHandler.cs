@@ -150,6 +150,7 @@ public class PackageClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     IEnumerator CoAnimationVideoReward()
     {
+        isAnimation = true;
         btnClaim.SetActive(false);
         btnVideo.SetActive(false);
 

@@ -193,8 +193,12 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 PriveLio.Wallet.Use(curItem.ToString().ToLower(), 1, "use");
                 PriveLio.Wallet.Save();
 
-                Unlock();
-                DeckHandler.Instance.Unlock();
+                // A tutorial keeps both locks until its lesson frees them, as CoShowCards does.
+                if (!TutorialHandler.Instance.IsTutorial)
+                {
+                    Unlock();
+                    DeckHandler.Instance.Unlock();
+                }
 
                 isDone = true;
             });
@@ -369,9 +373,10 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         float TopfromCardHeight = (Mathf.Abs(topHeight.position.y)) - cardBound.max.y;
         float fromDeck2Card = cardBound.min.y - deckPosY;
 
-        // The card area moves by half the gap between the space above it and the space below it,
-        // which roughly centres it between the top bar and the deck.
-        float cardCenterPosY = TopfromCardHeight > fromDeck2Card ? TopfromCardHeight - fromDeck2Card : fromDeck2Card - TopfromCardHeight;
+        // The card area moves by half the difference between the space above it and the space below
+        // it (up when more is above, down when more is below), which centres it between the top bar
+        // and the deck.
+        float cardCenterPosY = TopfromCardHeight - fromDeck2Card;
 
         cardCenterPosY *= 0.5f;
 
@@ -568,6 +573,8 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                     SetUndo(UNDOTYPE.NONE);
 
                     ShowResultPopup(true);
+                    // The result's locks stay on through the clear.
+                    return;
                 }
 
                 SetUndo(UNDOTYPE.NONE);
@@ -1103,7 +1110,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         if (string.IsNullOrEmpty(command))
         {
-            PriveLio.Diagnostics.Debugger.Assert(true, "OnResultPopupCallback param is null");
+            PriveLio.Diagnostics.Debugger.Assert(false, "OnResultPopupCallback param is null");
             return;
         }
 

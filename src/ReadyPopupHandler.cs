@@ -255,29 +255,9 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
     /// </summary>
     void OnClickPlay()
     {
-        // A second tap while isClick is still set skips the coin check and charge and starts the
-        // level with the chosen boosters.
+        // A second tap while isClick is still set is ignored, as in OnClickItem.
         if(isClick)
         {
-            // Slots hold HIGHLIGHT at 0 and BOMB at 1; an unused slot keeps the enum's default
-            // value.
-            PlaySceneHandler.ITEM[] items = new PlaySceneHandler.ITEM[2];
-            if (hightlightItem.IsUse)
-            {
-                items[0] = PlaySceneHandler.ITEM.HIGHLIGHT;
-            }
-            if (bombItem.IsUse)
-            {
-                items[1] = PlaySceneHandler.ITEM.BOMB;
-            }
-            
-            if (isTutorial)
-            {
-                GetTutorialItem();
-            }
-
-            Scene.ClosePopup(WindowType.ReadyPopup.ToString(), items);
-
             return;
         }
 

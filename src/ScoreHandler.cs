@@ -39,6 +39,8 @@ public class ScoreHandler : MonoBehaviour
 
     public void Init(int _star1Score, int _star2Score, int _star3Score)
     {
+        // A progress animation still running from the last level would redraw the reset bars.
+        StopAllCoroutines();
         isAnimationing = false;
         scoreQueue.Clear();
 

@@ -1063,6 +1063,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 				// cleared again below.
 				if (isDone)
 				{
+					isFind = true;
 					break;
 				}
 

@@ -74,18 +74,17 @@ public class WeekendSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     if (!PlayerPrefs.HasKey(SHOWDAY))
     {
-      PlayerPrefs.SetString(SHOWDAY, DateTime.Now.ToString());
+      PlayerPrefs.SetString(SHOWDAY, DateTime.Now.ToString(CultureInfo.InvariantCulture));
     }
     else
     {
-      // Parsing uses the current culture, the same one DateTime.ToString used when the value was
-      // saved.
-      DateTime showDay = DateTime.Parse(PlayerPrefs.GetString(SHOWDAY));
+      // Saved and parsed in the invariant culture, so a change of device language still reads it.
+      DateTime showDay = DateTime.Parse(PlayerPrefs.GetString(SHOWDAY), CultureInfo.InvariantCulture);
       // Days is whole elapsed 24-hour periods, so the count resets 24 hours after the stored time,
       // not at midnight.
       if ((DateTime.Now - showDay).Days > 0)
       {
-        PlayerPrefs.SetString(SHOWDAY, DateTime.Now.ToString());
+        PlayerPrefs.SetString(SHOWDAY, DateTime.Now.ToString(CultureInfo.InvariantCulture));
         PlayerPrefs.SetInt(SHOWCOUNT, 0);
       }
     }
@@ -119,7 +118,7 @@ public class WeekendSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     if (PlayerPrefs.HasKey(SHOWDAY))
     {
-      DateTime showDay = DateTime.Parse(PlayerPrefs.GetString(SHOWDAY));
+      DateTime showDay = DateTime.Parse(PlayerPrefs.GetString(SHOWDAY), CultureInfo.InvariantCulture);
       TimeSpan span = DateTime.Now - showDay;
       int count = PlayerPrefs.GetInt(SHOWCOUNT, 0);
 
@@ -162,10 +161,10 @@ public class WeekendSalePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
       //이번주차가 홀수인지 짝수인지 확인한다.
       DateTimeFormatInfo dfi = DateTimeFormatInfo.CurrentInfo;
       Calendar cal = dfi.Calendar;
-      // Sunday's week number is lowered by one so Saturday and Sunday fall in the same pair,
-      // whatever weekday the culture starts its week on.
+      // Where the culture's week starts on Sunday, Sunday's week number is lowered by one so
+      // Saturday and Sunday fall in the same pair; elsewhere they already share a week.
       int week = cal.GetWeekOfYear(DateTime.Now, dfi.CalendarWeekRule, dfi.FirstDayOfWeek) - 1;
-      if (DateTime.Now.DayOfWeek == DayOfWeek.Sunday)
+      if (DateTime.Now.DayOfWeek == DayOfWeek.Sunday && dfi.FirstDayOfWeek == DayOfWeek.Sunday)
         week -= 1;
 
       // 짝수 주차일때만...

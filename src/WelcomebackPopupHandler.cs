@@ -4,6 +4,7 @@ using tk2dRuntime.TileMap;
 using Holoville.HOTween;
 using UnityEngine;
 using System;
+using System.Globalization;
 
 public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 {
@@ -55,7 +56,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     DateTime time = DateTime.Now; // 현재 시간
     if (PlayerPrefs.HasKey(KEY))
     {
-      DateTime savetime = DateTime.Parse(PlayerPrefs.GetString(KEY));
+      DateTime savetime = DateTime.Parse(PlayerPrefs.GetString(KEY), CultureInfo.InvariantCulture);
       TimeSpan span = time - savetime;
       // Days counts whole 24-hour periods, so a grant 23 hours ago still blocks it.
       if (span.Days <= 0)
@@ -84,7 +85,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     // The grant time is saved when the animation starts, so it is recorded even if the popup is
     // torn down mid-flight.
-    PlayerPrefs.SetString(KEY, DateTime.Now.ToString());
+    PlayerPrefs.SetString(KEY, DateTime.Now.ToString(CultureInfo.InvariantCulture));
     PlayerPrefs.Save();
 
     go = BMPool.GetItem("CoinTrail");

@@ -39,5 +39,12 @@ public class DeckTests
         card.ChangeCard(9, 'c');
 
         Assert.True(deck.CanCollectCard(card));
+
+        // undo puts back the saved joker, its flag and its shine, though the face changed since
+        deck.CurrentDeck.SetUndoCard();
+        deck.CurrentDeck.ChangeCard('h', 5);
+        deck.CurrentDeck.SetCardToUndo();
+        Assert.True(deck.CurrentDeck.IsJoker);
+        Assert.True(deck.CurrentDeck.transform.Find("cardShine").gameObject.activeSelf);
     }
 }

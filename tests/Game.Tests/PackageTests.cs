@@ -136,6 +136,11 @@ public class PackageTests
 		Harness.Play("click OnClickPlay");
 		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Harness.Popups());
 		Assert.Equal(10, Harness.Coins());
+
+		// Play pressed again while the store is open neither plays nor charges
+		Object.FindObjectOfType<ReadyPopupHandler>().SendMessage("OnClickPlay");
+		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Harness.Popups());
+		Assert.Equal(10, Harness.Coins());
 	}
 
 	[Fact]
@@ -154,6 +159,7 @@ public class PackageTests
 	[InlineData("click OnClickOpen|wait 1|click OnClickClaim", 500)]
 	[InlineData("click OnClickOpen|wait 1|click OnClickVideo", 1500)]
 	[InlineData("key Escape", 500)]
+	[InlineData("click OnClickOpen|wait 1|send OnClickVideo|key Escape", 1500)]
 	public void APackClearPaysItsRewardAndTheNextPackUnlocks(string commands, int reward)
 	{
 		Boot("record_game", Game(0, 9), "wallet", Hammers);
@@ -162,7 +168,11 @@ public class PackageTests
 		Assert.Equal("PackageClearPopup", Harness.Popups());
 		int coins = Harness.Coins();
 		Harness.Play("wait 1");
-		Harness.Play(commands.Split('|'));
+		foreach (var command in commands.Split('|'))
+			if (command.StartsWith("send ")) // a press with no frame after it (Escape then comes during the count-up)
+				Object.FindObjectOfType<PackageClearPopupHandler>().SendMessage(command.Substring(5));
+			else
+				Harness.Play(command);
 		while (Harness.Popups() != "")
 			Harness.Play("wait 0.1");
 		Assert.Equal(coins + reward, Harness.Coins());

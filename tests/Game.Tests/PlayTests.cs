@@ -69,6 +69,14 @@ public class PlayTests
         shown = Harness.Play("tap DeckHandler", "show");
         Assert.Equal(8, D.GetCardCount());
         Assert.DoesNotContain("PlayScene/comboHandler/combos0", shown);
+
+        // a restart (as the replay's Init) while the bars still fill leaves them empty
+        var score = Object.FindObjectOfType<ScoreHandler>();
+        for (int i = 0; i < 8; i++) score.UpdateScore(0, 0);
+        score.Init(0, 0, 0);
+        shown = Harness.Play("wait 2", "show");
+        Assert.Contains("PlayScene/scoreHandler/progress1: filled 0.00", shown);
+        Assert.DoesNotContain("PlayScene/scoreHandler/stars", shown);
     }
 
     [Fact]

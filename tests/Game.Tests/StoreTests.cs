@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Billing;
 using PriveLio;
@@ -98,6 +99,23 @@ public class StoreTests
         Assert.DoesNotContain("btnFirstOfferSale", Harness.Play("show"));
         Run(() => PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, DateTime.Now.AddDays(-8).ToString()));
         Assert.Equal("FirstOfferPopup", Harness.Popups());
+
+        // an end time saved before the device's language changed still reads
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Run(() =>
+            {
+                PlayerPrefs.SetString(FirstOfferPopupHandler.FIRST_OFFER_END_DAY, new DateTime(DateTime.Now.Year + 1, 1, 20).ToString(CultureInfo.InvariantCulture));
+                PlayerPrefs.SetInt("DAY_SHOW_COUNT", 0);
+            });
+            Assert.Equal("FirstOfferPopup", Harness.Popups());
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]

@@ -88,7 +88,19 @@ public class TutorialTests
     [Fact]
     public void JokerLessonWaitsTillNoCardFitsThenLeadsThroughTheJoker()
     {
-        Start(1, 4);
+        Harness.FreshSave();
+        PlayerPrefs.SetInt("UPDATE_KEY", 19);
+        PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":1,\"currentLevelIndex\":4}");
+        Program.Boot();
+        Harness.Play("click OnClickPlay", "click OnClickPlay");
+        // a card fits from the deal on, so the lesson waits; a hammer used meanwhile does not end the wait
+        PriveLio.Wallet.Gain("hammer", 1, "test");
+        DeckHandler.Instance.CurrentDeck.ChangeCard('h', CardHandler.Instance.VisibleCardList[0].CardNumber % 13 + 1);
+        Harness.Play("wait 4", "click OnClickHammerItem");
+        CardHandler.Instance.VisibleCardList[1].gameObject.SendMessage("OnMouseDown");
+        Assert.DoesNotContain("desc: Tap the joker", Harness.Play("wait 0.5", "show"));
+        Harness.Play("wait 1");
+
         var visible = CardHandler.Instance.VisibleCardList.Select(c => c.CardNumber).ToList();
         int stuck = Enumerable.Range(1, 13).First(n => visible.All(v => System.Math.Abs(v - n) != 1 && System.Math.Abs(v - n) != 12));
         DeckHandler.Instance.CurrentDeck.ChangeCard(DeckHandler.Instance.CurrentDeck.CardShape, stuck);
