@@ -7,17 +7,29 @@ public class TutorialTests
     /// <summary>A save that opens at pack/level with the given keys seen; plays it and shows the board.</summary>
     static string Start(int pack, int level, params string[] seen)
     {
+        Save(pack, level, seen);
+        return Replay();
+    }
+
+    static void Save(int pack, int level, params string[] seen)
+    {
         Harness.FreshSave();
         PlayerPrefs.SetInt("UPDATE_KEY", 19);
         foreach (var key in seen) PlayerPrefs.SetInt(key, 1);
         PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":" + pack + ",\"currentLevelIndex\":" + level + "}");
-        return Replay();
     }
 
     static string Replay()
     {
+        Deal();
+        return Harness.Play("wait 4", "show");
+    }
+
+    /// <summary>Starts the run and plays the saved level: the board is dealt, its lesson not yet begun.</summary>
+    static void Deal()
+    {
         Program.Boot();
-        return Harness.Play("click OnClickPlay", "click OnClickPlay", "wait 4", "show");
+        Harness.Play("click OnClickPlay", "click OnClickPlay");
     }
 
     static string Deck() =>
@@ -88,11 +100,8 @@ public class TutorialTests
     [Fact]
     public void JokerLessonWaitsTillNoCardFitsThenLeadsThroughTheJoker()
     {
-        Harness.FreshSave();
-        PlayerPrefs.SetInt("UPDATE_KEY", 19);
-        PlayerPrefs.SetString("record_game", "{\"currentPackageIndex\":1,\"currentLevelIndex\":4}");
-        Program.Boot();
-        Harness.Play("click OnClickPlay", "click OnClickPlay");
+        Save(1, 4);
+        Deal();
         // a card fits from the deal on, so the lesson waits; a hammer used meanwhile does not end the wait
         PriveLio.Wallet.Gain("hammer", 1, "test");
         DeckHandler.Instance.CurrentDeck.ChangeCard('h', CardHandler.Instance.VisibleCardList[0].CardNumber % 13 + 1);
