@@ -48,10 +48,10 @@ public class ComboInfo : BMRecycler
         });
         HOTween.To(myTransform, 1f, parms);
 
-        Color c4 = Color.white;
-        c4.a = 0f;
+        Color transparent = Color.white;
+        transparent.a = 0f;
         // The same fade parameters drive both the text and the icon, so they vanish together.
-        parms = new TweenParms().Prop("color", c4);
+        parms = new TweenParms().Prop("color", transparent);
         HOTween.To(text, 1f, parms);
         HOTween.To(icon, 1f, parms);
         particle.SetActive(true);
