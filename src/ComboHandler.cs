@@ -159,8 +159,8 @@ public class ComboHandler : MonoBehaviour
     {
         // A bonus is paid once five matches have built up. currentCombo is reset, and -1 means no
         // bonus, which callers treat like zero.
-        int num = currentCombo / COMBO_COUNT;
-        if(num >= 1)
+        int bonusCount = currentCombo / COMBO_COUNT;
+        if(bonusCount >= 1)
         {
             int coin = 0;
 
