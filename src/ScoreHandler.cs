@@ -82,9 +82,9 @@ public class ScoreHandler : MonoBehaviour
             // Deck bonus is 20 × (1 + 2 + … + n), with n = deck cards / 3. This matches
             // UpdateClearDeckScore summed over deckCount 0..n-1. For example, 9 cards gives n = 3,
             // which gives 6 × 20 = 120.
-            int deckCount = ((cardCount + 1) * cardCount / 2) * 20;
+            int deckBonus = ((cardCount + 1) * cardCount / 2) * 20;
 
-            overallScore += deckCount;
+            overallScore += deckBonus;
 
             // Star thresholds are 20%, 41% and 71% of the maximum. For example, a maximum of 1000
             // gives thresholds of 200, 410 and 710.
