@@ -49,7 +49,6 @@ public class PlaySceneItem : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 		ItemKind 						= (int)_item;
-		string itemKey 					= ((PlaySceneHandler.ITEM)ItemKind).ToString().ToLower();
 
 		if (_item == PlaySceneHandler.ITEM.HAMMER)
 			icon.SetSprite("icon_item_hammer");
