@@ -723,9 +723,9 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         if (DeckHandler.Instance.CurrentDeck.Type != Deck.DECKTYPE.JOKER)
         {
-            bool isDone = CardHandler.Instance.AnimationShake(DeckHandler.Instance.CurrentDeck.CardNumber);
+            bool shookPlayableCard = CardHandler.Instance.AnimationShake(DeckHandler.Instance.CurrentDeck.CardNumber);
 
-            if (isDone)
+            if (shookPlayableCard)
             {
                 Singleton<SPT.QuestManager>.Instance.UpdateMissCardQuest();
 
