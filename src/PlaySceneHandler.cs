@@ -1229,9 +1229,9 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         string count_key = "5MORECARD_REWARD_COUNT";
         string date_key = "5MORECARD_REWARD_DATE";
 
-        string kerp_date = PlayerPrefs.GetString(date_key, string.Empty);
+        string savedDate = PlayerPrefs.GetString(date_key, string.Empty);
 
-        if (string.IsNullOrEmpty(kerp_date))
+        if (string.IsNullOrEmpty(savedDate))
         {
             PlayerPrefs.SetInt(count_key, 0);
             PlayerPrefs.SetString(date_key, System.DateTime.Now.ToString("yyyy/MM/dd 00:00:00"));
@@ -1242,7 +1242,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         {
             // Both dates are cut to midnight, so Days counts calendar-day changes rather than
             // 24-hour periods.
-            System.TimeSpan timeDiff = System.DateTime.Parse(System.DateTime.Now.ToString("yyyy/MM/dd 00:00:00")) - System.DateTime.Parse(kerp_date);
+            System.TimeSpan timeDiff = System.DateTime.Parse(System.DateTime.Now.ToString("yyyy/MM/dd 00:00:00")) - System.DateTime.Parse(savedDate);
 
             if (timeDiff.Days > 0)
             {
