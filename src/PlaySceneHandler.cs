@@ -316,10 +316,10 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             topHeightSize = camScreenHeightSize - Mathf.Abs(topHeight.localPosition.y) - (deckBound.size.y * 0.5f);
         }
 
-        float cardHalfHeigthSize = cardBound.size.y * 0.5f;
+        float cardHalfHeightSize = cardBound.size.y * 0.5f;
         float cardHalfWidthSize = cardBound.size.x * 0.5f;
 
-        float heightRatio = topHeightSize / cardHalfHeigthSize;
+        float heightRatio = topHeightSize / cardHalfHeightSize;
         float widthRatio = camScreenWidthSize / cardHalfWidthSize;
 
         float ratio = (heightRatio > widthRatio) ? widthRatio : heightRatio;
@@ -370,13 +370,13 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         float deckPosY = deckBound.max.y;
 
-        float TopfromCardHeight = (Mathf.Abs(topHeight.position.y)) - cardBound.max.y;
-        float fromDeck2Card = cardBound.min.y - deckPosY;
+        float spaceAbove = (Mathf.Abs(topHeight.position.y)) - cardBound.max.y;
+        float spaceBelow = cardBound.min.y - deckPosY;
 
         // The card area moves by half the difference between the space above it and the space below
         // it (up when more is above, down when more is below), which centres it between the top bar
         // and the deck.
-        float cardCenterPosY = TopfromCardHeight - fromDeck2Card;
+        float cardCenterPosY = spaceAbove - spaceBelow;
 
         cardCenterPosY *= 0.5f;
 
