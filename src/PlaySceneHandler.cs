@@ -85,9 +85,9 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         // possible.
         r = new System.Random((int)System.DateTime.Now.Ticks & 0x0000FFFF);
         
-        string title = Singleton<LocalizationManager>.Instance.GetString(string.Format("package_{0}_b", levelData.packIndex + 1));
+        string packTitle = Singleton<LocalizationManager>.Instance.GetString(string.Format("package_{0}_b", levelData.packIndex + 1));
 
-        this.title.text = string.Format("{0}-{1}", title, levelData.levelIndex + 1);
+        this.title.text = string.Format("{0}-{1}", packTitle, levelData.levelIndex + 1);
 
         isLock = false;
 
