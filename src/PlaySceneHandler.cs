@@ -1285,9 +1285,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         
         string stageReference = string.Empty;
 
-        int packIndex = level.packIndex;
-        int levelIndex = level.levelIndex;
-        stageReference = string.Format("{0:D2}_{1:D2}", packIndex + 1, levelIndex + 1);
+        stageReference = string.Format("{0:D2}_{1:D2}", level.packIndex + 1, level.levelIndex + 1);
         DWATTHelper.startStageEvent(stageReference);
     }
 
