@@ -36,10 +36,10 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// sets it back to NONE.
     /// </summary>
     public static ITEM UsingItem { get; private set; }
-    static int gainCoins = 0;
     /// <summary>
     /// gainCoins adds up coins earned this level for the result popup. Init sets it back to zero.
     /// </summary>
+    static int gainCoins = 0;
     static System.Action ago, agp;
     /// <summary>
     /// Both counters start at 1, so the first use costs the base price.
