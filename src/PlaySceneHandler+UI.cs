@@ -81,13 +81,13 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
     public void OnEnterScene(object param)
     {
-        object[] objs = param as object[];
+        object[] sceneArgs = param as object[];
 
         // Cleared before Init so that StartStageEvent, which returns early while stageLog is set,
         // logs the start of this stage.
         stageLog = false;
 
-        currentLeveldata = objs[0] as Data.Level;
+        currentLeveldata = sceneArgs[0] as Data.Level;
         // Init runs before the handlers deal cards because it resets the lock, the use counters
         // and moveToDeckList that the deal and tap handlers read.
         Init(currentLeveldata);
@@ -114,7 +114,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         SetItem();
 
-        StartCoroutine(CoShowCards((PlaySceneHandler.ITEM[])objs[1]));
+        StartCoroutine(CoShowCards((PlaySceneHandler.ITEM[])sceneArgs[1]));
 
         CustomStretcher.Instance.ChangeBG("play");
     }
