@@ -767,7 +767,7 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     /// Deals the cards, then the deck, then applies any chosen boosters. Input stays locked
     /// throughout, and stays locked after that during a tutorial.
     /// </summary>
-    IEnumerator CoShowCards(ITEM[] usedItem)
+    IEnumerator CoShowCards(ITEM[] usedItems)
     {
         Lock();
 
@@ -826,14 +826,14 @@ public partial class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
         // Slot 0 holds the highlight booster and slot 1 holds the bomb booster. Any other value
         // means that slot was not chosen.
-        if (usedItem[0] == ITEM.HIGHLIGHT)
+        if (usedItems[0] == ITEM.HIGHLIGHT)
         {
-            items.Enqueue(usedItem[0]);
+            items.Enqueue(usedItems[0]);
         }
 
-        if (usedItem[1] == ITEM.BOMB)
+        if (usedItems[1] == ITEM.BOMB)
         {
-            items.Enqueue(usedItem[1]);
+            items.Enqueue(usedItems[1]);
         }
 
         if (items.Count > 0)
