@@ -68,7 +68,7 @@ public class ScoreHandler : MonoBehaviour
         {
             for (int i = 0; i < SingletonMonoBehaviour<CardHandler>.Instance.CardList.Count; i++)
             {
-                if (SingletonMonoBehaviour<CardHandler>.Instance.CardList[i].CardAbility == 0)
+                if (SingletonMonoBehaviour<CardHandler>.Instance.CardList[i].CardAbility == (int)Card.CARD_ABILITY.BASE)
                 {
                     overallScore += 10;
                 }
@@ -109,7 +109,7 @@ public class ScoreHandler : MonoBehaviour
 
     public void UpdateScore(int cardAbility, int comboCount)
     {
-        if (cardAbility == 0)
+        if (cardAbility == (int)Card.CARD_ABILITY.BASE)
             currentScore += 10;
         else
             currentScore += 20;
