@@ -141,15 +141,15 @@ public class DeckHandler : SingletonMonoBehaviour<DeckHandler> {
     public bool CanCollectCard(Card _selectedCard) {
         int cardNumber = _selectedCard.CardNumber;
 
-        // Ranks wrap around: for a 13, lower is 1 and upper is 12, and for a 1, upper is 13, so K
+        // Ranks wrap around: for a 13, upper is 1 and lower is 12, and for a 1, lower is 13, so K
         // and A are adjacent.
-        int lower = cardNumber + 1;
-        if (lower >= 14)
-            lower = 1;
+        int upper = cardNumber + 1;
+        if (upper >= 14)
+            upper = 1;
 
-        int upper = cardNumber - 1;
-        if (upper <= 0)
-            upper = 13;
+        int lower = cardNumber - 1;
+        if (lower <= 0)
+            lower = 13;
 
         // A joker on top accepts any card. Marking willBeRemove is a side effect of this check.
         if (CurrentDeck.Type == Deck.DECKTYPE.JOKER) {
