@@ -82,28 +82,28 @@ public class DeckHandler : SingletonMonoBehaviour<DeckHandler> {
     }
 
     private IEnumerator CoAnimationRewardCoin(System.Action<int> _UpdateScore) {
-        BonusInfo combo = null;
+        BonusInfo coinLabel = null;
         int comboCount = 1;
         // Adds every card up front. A card whose BonusInfo cannot be taken from the pool never
         // decrements it, so the count stays above zero.
         AnimationCount += deckList.Count;
 
         for (int i = deckList.Count - 1; i >= 0; i--) {
-            combo = BMPool.GetItem<BonusInfo>("BonusInfo", myTransform);
-            if (combo != null) {
-                combo.transform.position = new Vector3(deckList[i].transform.position.x, deckList[i].transform.position.y + 2.0f, deckList[i].transform.position.z - 10);
-                combo.transform.localEulerAngles = Vector3.zero;
-                combo.transform.localScale = Vector3.one;
+            coinLabel = BMPool.GetItem<BonusInfo>("BonusInfo", myTransform);
+            if (coinLabel != null) {
+                coinLabel.transform.position = new Vector3(deckList[i].transform.position.x, deckList[i].transform.position.y + 2.0f, deckList[i].transform.position.z - 10);
+                coinLabel.transform.localEulerAngles = Vector3.zero;
+                coinLabel.transform.localScale = Vector3.one;
                 // comboCount rises per rewarded card, so rewards go 3, 4, 5 and so on.
                 // GetClearDeckReward also grants the coins at this point.
-                combo.SetDeckCoin(comboCount, GetClearDeckReward(comboCount));
+                coinLabel.SetDeckCoin(comboCount, GetClearDeckReward(comboCount));
                 deckList[i].gameObject.SetActive(false);
 
                 if (_UpdateScore != null)
                     _UpdateScore(i);
 
                 BMSoundHelper.Play("card_remove");
-                combo.PlayAnimationDeckCoin(combo.transform.position, () => {
+                coinLabel.PlayAnimationDeckCoin(coinLabel.transform.position, () => {
                     AnimationCount--;
                 });
                 comboCount++;
