@@ -382,8 +382,8 @@ public class DeckHandler : SingletonMonoBehaviour<DeckHandler> {
     private void MakeChanceCardList() {
         chanceCardList.Clear();
         for (int i = 0; i < visibleCardList.Count; i++) {
-            // Cards with CardAbility 4 or 5 never take part in the chance roll.
-            if (visibleCardList[i].CardAbility != 4 && visibleCardList[i].CardAbility != 5)
+            // Link cards (LINK1 and LINK2) never take part in the chance roll.
+            if (visibleCardList[i].CardAbility != (int)Card.CARD_ABILITY.LINK1 && visibleCardList[i].CardAbility != (int)Card.CARD_ABILITY.LINK2)
                 chanceCardList.Add(visibleCardList[i]);
         }
     }
