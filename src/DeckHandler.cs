@@ -275,8 +275,7 @@ public class DeckHandler : SingletonMonoBehaviour<DeckHandler> {
 
     private void StackCard() {
         if (CurrentDeck.Type == Deck.DECKTYPE.NORMAL) {
-            CardInfo info = new CardInfo(CurrentDeck.CardNumber, CurrentDeck.CardShape);
-            collectStack.Push(info);
+            collectStack.Push(new CardInfo(CurrentDeck.CardNumber, CurrentDeck.CardShape));
         }
     }
 
