@@ -510,7 +510,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 1)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.BARRIER)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -561,7 +561,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 4)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.LINK1)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -590,13 +590,13 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		isDone = false;
 		bool isFind = false;
 		Card crab = null;
-		// Polls every 0.1 s until an ability 5 card is visible. If one never appears, the lesson
+		// Polls every 0.1 s until a LINK2 card is visible. If one never appears, the lesson
 		// waits forever.
 		while (!isFind)
 		{
 			for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 			{
-				if (CardHandler.Instance.VisibleCardList[i].CardAbility == 5)
+				if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.LINK2)
 				{
 					crab = CardHandler.Instance.VisibleCardList[i];
 					go = BMPool.GetItem("CardHint", parentCardHint);
@@ -660,7 +660,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 2)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.RANDOM)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -712,7 +712,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 3)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.MOVE)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -762,7 +762,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 6)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.MULTIBARRIER)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -812,7 +812,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 7)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.CURTAIN)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -871,7 +871,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 
 		for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 		{
-			if (CardHandler.Instance.VisibleCardList[i].CardAbility == 8)
+			if (CardHandler.Instance.VisibleCardList[i].CardAbility == (int)Card.CARD_ABILITY.BOMB)
 			{
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
@@ -1123,9 +1123,9 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		parentCardHint.localScale = hintScale;
         for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
         {
-            // Every visible card is marked except abilities 4 and 5, which the joker step leaves
+            // Every visible card is marked except LINK1 and LINK2 cards, which the joker step leaves
             // out.
-            if (CardHandler.Instance.VisibleCardList[i].CardAbility != 4 && CardHandler.Instance.VisibleCardList[i].CardAbility != 5)
+            if (CardHandler.Instance.VisibleCardList[i].CardAbility != (int)Card.CARD_ABILITY.LINK1 && CardHandler.Instance.VisibleCardList[i].CardAbility != (int)Card.CARD_ABILITY.LINK2)
             {
 				go = BMPool.GetItem("CardHint", parentCardHint);
 				go.transform.position = new Vector3(
