@@ -1070,17 +1070,17 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 				// These are the same wrap-around rules as in CoPlayHelp. The loop runs until no
 				// visible card is one above or below the deck card, so the joker step only starts
 				// once the player is stuck.
-				int prevNum = DeckHandler.Instance.CurrentDeck.CardNumber + 1;
-				if (prevNum > 13)
+				int upperNum = DeckHandler.Instance.CurrentDeck.CardNumber + 1;
+				if (upperNum > 13)
 				{
-					prevNum = 1;
+					upperNum = 1;
 				}
-				int nextNum = DeckHandler.Instance.CurrentDeck.CardNumber - 1;
-				if (nextNum < 1)
+				int lowerNum = DeckHandler.Instance.CurrentDeck.CardNumber - 1;
+				if (lowerNum < 1)
 				{
-					nextNum = 13;
+					lowerNum = 13;
 				}
-                if (CardHandler.Instance.VisibleCardList[i].CardNumber == prevNum || CardHandler.Instance.VisibleCardList[i].CardNumber == nextNum)
+                if (CardHandler.Instance.VisibleCardList[i].CardNumber == upperNum || CardHandler.Instance.VisibleCardList[i].CardNumber == lowerNum)
                 {
                     isFind = true;
                     break;
@@ -1286,19 +1286,19 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 				hints.Clear();
 				for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
 				{
-					// The values wrap around 1 to 13. With a deck card of 13, prevNum is 1 and
-					// nextNum is 12. With a deck card of 1, prevNum is 2 and nextNum is 13.
-					int prevNum = DeckHandler.Instance.CurrentDeck.CardNumber + 1;
-					if (prevNum > 13)
+					// The values wrap around 1 to 13. With a deck card of 13, upperNum is 1 and
+					// lowerNum is 12. With a deck card of 1, upperNum is 2 and lowerNum is 13.
+					int upperNum = DeckHandler.Instance.CurrentDeck.CardNumber + 1;
+					if (upperNum > 13)
 					{
-						prevNum = 1;
+						upperNum = 1;
 					}
-					int nextNum = DeckHandler.Instance.CurrentDeck.CardNumber - 1;
-					if (nextNum < 1)
+					int lowerNum = DeckHandler.Instance.CurrentDeck.CardNumber - 1;
+					if (lowerNum < 1)
 					{
-						nextNum = 13;
+						lowerNum = 13;
 					}
-					if (CardHandler.Instance.VisibleCardList[i].CardNumber == prevNum || CardHandler.Instance.VisibleCardList[i].CardNumber == nextNum)
+					if (CardHandler.Instance.VisibleCardList[i].CardNumber == upperNum || CardHandler.Instance.VisibleCardList[i].CardNumber == lowerNum)
 					{
 						go = BMPool.GetItem("CardHint", parentCardHint);
 						go.transform.position = new Vector3(
