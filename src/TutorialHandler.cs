@@ -1037,7 +1037,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		string key = string.Format("TUTORIAL_{0}", tutorialKey);
 		btnSkip.SetActive(PlayerPrefs.HasKey(key));
 		btnOK.SetActive(false);
-		bool roop = true;
+		bool keepScanning = true;
 		bool isFind = false;
 
 		// Unlike the other lessons, this wait does not clear isDone first. A flag left set by an
@@ -1055,7 +1055,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		DeckHandler.Instance.Unlock();
 		tutorialLock = false;
 
-		while (roop)
+		while (keepScanning)
 		{
 			for (int i = 0; i < CardHandler.Instance.VisibleCardList.Count; ++i)
             {
@@ -1088,7 +1088,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
             }
             if (!isFind)
             {
-				roop = false;
+				keepScanning = false;
             }
 			isDone = false;
             isFind = false;
