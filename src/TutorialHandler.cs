@@ -66,7 +66,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 	private bool nextUndo;
 	private List<GameObject> hints;
 	private List<Coroutine> coroutines;
-	private float deltaTime;
+	private float hintTimer;
 	private bool tutorialLock;
 	private bool tutorialUndoLock;
 	private Dictionary<string, string> tutorials;
@@ -257,7 +257,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		tutorial = null;
 		tutorialKey = null;
 		IsTutorial = false;
-		deltaTime = 0;
+		hintTimer = 0;
 		isDone = false;
 		nextUndo = false;
 		// Both locks are always released here, whichever step set them.
@@ -281,7 +281,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 			BMPool.Abandon(hints[i]);
 		}
 		hints.Clear();
-		deltaTime = 0;
+		hintTimer = 0;
 	}
 
 	public void NextTutorial()
@@ -292,7 +292,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 			BMPool.Abandon(hints[i]);
 		}
 		hints.Clear();
-		deltaTime = 0;
+		hintTimer = 0;
 	}
 
 	/// <summary>
@@ -337,7 +337,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 			BMPool.Abandon(hints[i]);
 		}
 		hints.Clear();
-		deltaTime = 0;
+		hintTimer = 0;
 	}
 
 	IEnumerator Tutorial_1()
@@ -1259,7 +1259,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 	}
 
 	/// <summary>
-	/// Runs after Tutorial_1 and Tutorial_2 and never ends by itself: once deltaTime reaches 1, it
+	/// Runs after Tutorial_1 and Tutorial_2 and never ends by itself: once hintTimer reaches 1, it
 	/// re-marks every visible card one above or below the deck card, or the deck pile when none
 	/// match. Each pass waits for isDone, and the loop resets isDone at the end of every pass, so
 	/// only CloseTutorial or StopCoroutine stops it.
@@ -1268,15 +1268,15 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 	{
 		isDone = false;
 		bool isShowDeckDesc = false;
-		deltaTime = 0;
+		hintTimer = 0;
 		GameObject go = null;
 		while (!isDone)
 		{
-			// This adds fixedDeltaTime in a loop that yields about every 0.1 s, so deltaTime only
+			// This adds fixedDeltaTime in a loop that yields about every 0.1 s, so hintTimer only
 			// counts passes, not real seconds.
-			deltaTime += Time.fixedDeltaTime;
+			hintTimer += Time.fixedDeltaTime;
 			
-			if (deltaTime >= 1.0f)
+			if (hintTimer >= 1.0f)
 			{
 				bool isFind = false;
 				for (int i = 0; i < hints.Count; ++i)
@@ -1359,7 +1359,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 					}
 				}
 				
-				deltaTime = 0;
+				hintTimer = 0;
 			}
 
 			// Waits while btnOK is visible, so the hint loop does not redraw over an open OK
@@ -1384,7 +1384,7 @@ public class TutorialHandler : SingletonMonoBehaviour<TutorialHandler>
 		}
 		hints.Clear();
 		isDone = true;
-		deltaTime = 0;
+		hintTimer = 0;
 	}
 
 	void OnClickSkip()
