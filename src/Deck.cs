@@ -244,10 +244,10 @@ public class Deck : BMRecycler
             }
 
             // 무늬 결정
-            char[] shape = { 'c', 'd', 'h', 's' };
+            char[] shapes = { 'c', 'd', 'h', 's' };
             // The upper bound is exclusive, so the index covers all four suits.
-            rand = PlaySceneHandler.r.Next(0, shape.Length);
-            CardShape = shape[rand];
+            rand = PlaySceneHandler.r.Next(0, shapes.Length);
+            CardShape = shapes[rand];
 
             // sprite
             string spriteName = string.Format("{0}{1}", CardNumber, CardShape);
