@@ -361,8 +361,8 @@ public class Card : BMRecycler
         this.CardNumber = _cardNum;
         // The shape is always random, even when a number is given.
         char[] shapes = { 'c', 'd', 'h', 's' };
-        int r = PlaySceneHandler.r.Next(0, shapes.Length);
-        this.CardShape = shapes[r];
+        int shapeIndex = PlaySceneHandler.r.Next(0, shapes.Length);
+        this.CardShape = shapes[shapeIndex];
         if (CardNumber == 0)
         {
             // A number of 0 means a random number from 1 to 13, because the upper bound of Next is
