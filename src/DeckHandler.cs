@@ -299,9 +299,9 @@ public class DeckHandler : SingletonMonoBehaviour<DeckHandler> {
         }
         // Next(1, 101) gives 1 to 100, so jokerChance of 100 or more always places one joker and 0
         // never does.
-        int randJokerPer = PlaySceneHandler.r.Next(1, 101);
+        int jokerRoll = PlaySceneHandler.r.Next(1, 101);
         int jokerIndex = -1;
-        if (randJokerPer <= jokerChance)
+        if (jokerRoll <= jokerChance)
             jokerIndex = PlaySceneHandler.r.Next(0, _levelData.carddeckcount);
 
         for (int i=0; i<_levelData.carddeckcount; i++) {
