@@ -58,10 +58,10 @@ public class CurtainCardAbility : ICardAbility
 	{
 		if (isVisible)
 		{
-			int num = (int)card.GetIndex.x - 2;
-			int num2 = (int)card.GetIndex.x + 2;
-			int num3 = (int)card.GetIndex.y + 2;
-			int num4 = (int)card.GetIndex.y - 2;
+			int minX = (int)card.GetIndex.x - 2;
+			int maxX = (int)card.GetIndex.x + 2;
+			int maxY = (int)card.GetIndex.y + 2;
+			int minY = (int)card.GetIndex.y - 2;
 			Card otherCard = null;
 			for (int i = 0; i < SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList.Count; i++)
 			{
@@ -69,7 +69,7 @@ public class CurtainCardAbility : ICardAbility
 				// Window is inclusive: a curtain at index (5,3) covers visible cards with x 3..7
 				// and y 1..5. Cards already in aroundCards are skipped, so repeated visible
 				// updates add none twice.
-				if (card == otherCard || aroundCards.Contains(otherCard) || (int)otherCard.GetIndex.x < num || (int)otherCard.GetIndex.x > num2 || (int)otherCard.GetIndex.y < num4 || (int)otherCard.GetIndex.y > num3)
+				if (card == otherCard || aroundCards.Contains(otherCard) || (int)otherCard.GetIndex.x < minX || (int)otherCard.GetIndex.x > maxX || (int)otherCard.GetIndex.y < minY || (int)otherCard.GetIndex.y > maxY)
 				{
 					continue;
 				}
@@ -79,11 +79,11 @@ public class CurtainCardAbility : ICardAbility
 		}
 		// Walks backwards so RemoveAt does not shift entries not yet checked; drops covered cards
 		// that are no longer in CardList.
-		for (int num5 = aroundCards.Count - 1; num5 >= 0; num5--)
+		for (int i = aroundCards.Count - 1; i >= 0; i--)
 		{
-			if (!SingletonMonoBehaviour<CardHandler>.Instance.CardList.Contains(aroundCards[num5]))
+			if (!SingletonMonoBehaviour<CardHandler>.Instance.CardList.Contains(aroundCards[i]))
 			{
-				aroundCards.RemoveAt(num5);
+				aroundCards.RemoveAt(i);
 			}
 		}
 	}
