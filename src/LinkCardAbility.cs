@@ -14,9 +14,9 @@ public class LinkCardAbility : ICardAbility
 	/// </summary>
 	public LinkCardAbility(Card card, int cardAbility)
 	{
-        if(cardAbility == 4)
+        if(cardAbility == (int)Card.CARD_ABILITY.LINK1)
             card.SetAbilityImage("card_link1");
-        else if(cardAbility == 5)
+        else if(cardAbility == (int)Card.CARD_ABILITY.LINK2)
             card.SetAbilityImage("card_link2");
     }
 
@@ -26,8 +26,8 @@ public class LinkCardAbility : ICardAbility
 
         // Whichever half was removed, link1 is the 4 card and link2 is the 5 card. Animation and
         // UpdateCardAfterAnimation depend on these, so this must run first.
-        link1 = (_card.CardAbility == 4 ? _card : _card.linkCard);
-        link2 = (_card.CardAbility == 5 ? _card : _card.linkCard);
+        link1 = (_card.CardAbility == (int)Card.CARD_ABILITY.LINK1 ? _card : _card.linkCard);
+        link2 = (_card.CardAbility == (int)Card.CARD_ABILITY.LINK2 ? _card : _card.linkCard);
 
         // link2's freed cards are queued at once. link1's are only flagged here, and queued after
         // the animation if visible.
