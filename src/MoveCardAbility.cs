@@ -76,7 +76,7 @@ public class MoveCardAbility : ICardAbility
 				// A candidate needs ability 0 and must not be pending removal, a hint, or already
 				// reserved for a swap. Each rejected candidate is dropped, so the loop ends. If
 				// none qualify, no swap happens.
-				while (SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].CardAbility != 0
+				while (SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].CardAbility != (int)Card.CARD_ABILITY.BASE
 					|| SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].willBeRemove
                     || SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].IsHintCard
                     || SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].willBeMove)
