@@ -94,7 +94,7 @@ public class MoveCardAbility : ICardAbility
 				if (isExist)
 				{
 					// These flags reserve both cards, so another move card acting this turn skips
-					// them. ChanceCard clears them.
+					// them. SwapCardValues clears them.
 					_card.willBeMove = true;
 					SingletonMonoBehaviour<CardHandler>.Instance.CardList[index].willBeMove = true;
 					AnimationChange(_card,  SingletonMonoBehaviour<CardHandler>.Instance.CardList[index]);
@@ -105,15 +105,15 @@ public class MoveCardAbility : ICardAbility
 		
 	}
 
-	private void ChanceCard(Card _c1, Card _c2)
+	private void SwapCardValues(Card _c1, Card _c2)
 	{
 		// Only number and suit are exchanged. The cards themselves stay in place.
 		int number = _c1.CardNumber;
-		char character = _c1.CardShape;
+		char shape = _c1.CardShape;
 		_c1.SetCardActive(true);
 		_c2.SetCardActive(true);
 		_c1.ChangeCard(_c2.CardNumber, _c2.CardShape);
-		_c2.ChangeCard(number, character);
+		_c2.ChangeCard(number, shape);
 		_c1.willBeMove = false;
 		_c2.willBeMove = false;
 	}
@@ -129,7 +129,7 @@ public class MoveCardAbility : ICardAbility
 		_c2.SetCardActive(false);
 
 		cme.PlayAnimation(delegate {
-			ChanceCard(_c1, _c2);
+			SwapCardValues(_c1, _c2);
             Scene.Unlock();
 		});
 	}
