@@ -58,22 +58,22 @@ public class RandomCardAbility : ICardAbility
                 // Needs at least one visible card. Its number is shifted by one either way,
                 // wrapping 13+1 → 1 and 1-1 → 13.
                 chance = PlaySceneHandler.r.Next(0, SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList.Count);
-				int index = SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList[chance].CardNumber;
+				int cardNumber = SingletonMonoBehaviour<CardHandler>.Instance.VisibleCardList[chance].CardNumber;
                 chance = PlaySceneHandler.r.Next(0, 2);
 				if (chance == 0)
 				{
-                    index++;
-                    if (index >= 14)
-                        index = 1;
+                    cardNumber++;
+                    if (cardNumber >= 14)
+                        cardNumber = 1;
 				}
                 else
                 {
-                    index--;
-                    if (index <= 0)
-                        index = 13;
+                    cardNumber--;
+                    if (cardNumber <= 0)
+                        cardNumber = 13;
                 }
 
-                TaskManager.StartCoroutine(CoParticle(_card, index));
+                TaskManager.StartCoroutine(CoParticle(_card, cardNumber));
             }
 			else
                 TaskManager.StartCoroutine(CoParticle(_card, 0));
