@@ -402,28 +402,28 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	public void MakePackage()
 	{
 		PackInfo info = null;
-		string url2 = null;
+		string packInfoPath = null;
 		if (string.IsNullOrEmpty(DataContainer<Data.Root>.GetPostfix()))
-			url2 = Application.dataPath + "/Data/text/PackInfo.txt";
+			packInfoPath = Application.dataPath + "/Data/text/PackInfo.txt";
 		else
-			url2 = Application.dataPath + "/Data/text/" + DataContainer<Data.Root>.GetPostfix() + "/PackInfo.txt";
+			packInfoPath = Application.dataPath + "/Data/text/" + DataContainer<Data.Root>.GetPostfix() + "/PackInfo.txt";
 
 
-		FileInfo textInfo2 = new FileInfo(url2);
-		if( textInfo2.Exists == false )
+		FileInfo textInfo = new FileInfo(packInfoPath);
+		if( textInfo.Exists == false )
 			return;
 				
-		using (StreamReader jsonText2 = new StreamReader( url2 )) {
-			var data2 = jsonText2.ReadToEnd();
-			info = JsonReader.Deserialize<PackInfo>( data2 );
+		using (StreamReader jsonText = new StreamReader( packInfoPath )) {
+			var data = jsonText.ReadToEnd();
+			info = JsonReader.Deserialize<PackInfo>( data );
 		}
 
 		List<Dictionary<string, object>> package = new List<Dictionary<string, object>>();
 		Dictionary<string, object> dic = null;
 		List<Level> levels = null;
 
-		int indexTemp = 1;
-		int indexTemp2 = 1;
+		int firstLevelFile = 1;
+		int endLevelFile = 1;
 		int levelCount = 0;
 		for(int i=0; i<info.names.Length; ++i) {
 			dic = new Dictionary<string, object>();
@@ -437,11 +437,11 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			// The levels of each pack follow on from the previous pack: with levelcount {5, 3},
 			// pack 0 takes files 1..5 and pack 1 takes files 6..8. A missing file ends that pack
 			// early, but the next pack still starts at the planned index.
-			indexTemp = indexTemp2;
-			indexTemp2 = indexTemp + info.levelcount[i];
+			firstLevelFile = endLevelFile;
+			endLevelFile = firstLevelFile + info.levelcount[i];
 
 			levelCount=0;
-			for(int j=indexTemp; j<indexTemp2;++j) {
+			for(int j=firstLevelFile; j<endLevelFile;++j) {
 				string levelInfoPath = null;
 				if (string.IsNullOrEmpty(DataContainer<Data.Root>.GetPostfix()))
 					levelInfoPath = Application.dataPath + "/Data/text/levels/" + j + ".txt";
