@@ -373,8 +373,6 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	{
 		Level level = null;
 
-		int levelIndexTemp = levelIndex;
-
 		string url = null;
 		if (string.IsNullOrEmpty(DataContainer<Data.Root>.GetPostfix()))
 			url = Application.dataPath + "/Data/text/levels/" + levelIndex + ".txt";
@@ -642,7 +640,6 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		// Every top card under the four tiles is linked both ways to the new card. One card can
 		// appear more than once if it covers several of those tiles.
 		for (int i=0; i<placeArea.Count; ++i) {
-			int index = placeArea[i].GetHeightestLayerIndex() + 1;
 			EPrefab.Card topCard = placeArea[i].GetHeightestLayerCard();
 			if (topCard != null) {
 				heightestCardList.Add(topCard);
@@ -723,8 +720,6 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
 	private void ShowPlaceArea(EPrefab.Tile _tile, bool isShow)
 	{
-		Vector2 tilePos = _tile.GetPosition();
-
 		List<EPrefab.Tile> list = GetPlaceArea(_tile);
 		for (int i=0; i<list.Count; ++i) {
 			list[i].ChangeState(isShow);
