@@ -870,7 +870,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	{
 		if (editMode != EDIT_MODE.CARD) return;
 		
-		Vector3 intialPos = _card.MyTransform.position;
+		Vector3 initialPos = _card.MyTransform.position;
 		Vector3 goalPos = cam.ScreenToWorldPoint(Input.mousePosition);
 		goalPos = new Vector3(goalPos.x, goalPos.y, _card.MyTransform.localPosition.z);
 		Vector3 dir = (goalPos - _card.MyTransform.position).normalized;
@@ -880,7 +880,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		// Unless A is held, bottom cards follow at half the distance, and each deeper level halves
 		// again in MoveWithBottomCards. With A held, the whole stack moves by the full distance.
-		Vector3 dist = goalPos - intialPos;
+		Vector3 dist = goalPos - initialPos;
 		if (!Input.GetKey(KeyCode.A)) {
 			dist = new Vector3(dist.x * 0.5f, dist.y * 0.5f, dist.z);
 		}
@@ -898,10 +898,10 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			EPrefab.Card one = _card.GetBottomCard(i);
 			// While W is held, bottom cards that have nothing beneath them are left in place.
 			if (Input.GetKey(KeyCode.W) && one.GetBottomCardCount() <= 0) continue;
-			Vector3 intialPos = one.MyTransform.position;
-			Vector3 goalPos = new Vector3(intialPos.x + _dir.x, intialPos.y + _dir.y, intialPos.z);
+			Vector3 initialPos = one.MyTransform.position;
+			Vector3 goalPos = new Vector3(initialPos.x + _dir.x, initialPos.y + _dir.y, initialPos.z);
 
-			Vector3 dir = (goalPos - intialPos).normalized;
+			Vector3 dir = (goalPos - initialPos).normalized;
 			bool canMove = CanMove(one, goalPos, dir);
 			if (canMove) {
 				one.MyTransform.position = goalPos;
