@@ -72,7 +72,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	private bool isLeftMouseDown = false;
 	private bool isRightMouseDown = false;
 
-	private int	higher = 0;
+	private int	highestLayer = 0;
 
 
 	private void Update()
@@ -161,7 +161,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		cardParent.localScale = tileParent.localScale = Vector3.one;
 		cardParent.localPosition = tileParent.localPosition = Vector3.zero;
 
-		higher = 0;
+		highestLayer = 0;
 		
 	}
 
@@ -507,9 +507,9 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
 			// Tracks the tallest layer seen while loading, so the "Higher Layer" label ends up
 			// showing the highest z across all loaded cards.
-			if ((int)newIndex.z > higher) {
-				higher = (int)newIndex.z;
-				higherLayer.text = string.Format("Higher Layer : {0}", higher);
+			if ((int)newIndex.z > highestLayer) {
+				highestLayer = (int)newIndex.z;
+				higherLayer.text = string.Format("Higher Layer : {0}", highestLayer);
 			}
 
 			cardObj.transform.position = newPosition;
@@ -654,9 +654,9 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 
 			Vector3 newIndex = new Vector3(_tile.GetPosition().x, _tile.GetPosition().y, heightestLayer);
 
-			if (heightestLayer > higher) {
-				higher = heightestLayer;
-				higherLayer.text = string.Format("Higher Layer : {0}", higher);
+			if (heightestLayer > highestLayer) {
+				highestLayer = heightestLayer;
+				higherLayer.text = string.Format("Higher Layer : {0}", highestLayer);
 			}
 
 			Vector2 centerPos = Vector2.zero;
@@ -697,12 +697,12 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		}
 		cardList.Remove(_card);
 		// Recomputes the highest layer from the cards that remain. It is 0 when no cards are left.
-		int heightValue=0;
+		int highest=0;
 		for (int i=0; i<cardList.Count; ++i) {
-			heightValue = heightValue < (int)cardList[i].GetIndex().z ? (int)cardList[i].GetIndex().z : heightValue;
+			highest = highest < (int)cardList[i].GetIndex().z ? (int)cardList[i].GetIndex().z : highest;
 		}
-		higher = heightValue;
-		higherLayer.text = string.Format("Higher Layer : {0}", higher);
+		highestLayer = highest;
+		higherLayer.text = string.Format("Higher Layer : {0}", highestLayer);
 
 		totalCardCount--;
 		textCardCount.text = string.Format("card count : {0}", totalCardCount);
