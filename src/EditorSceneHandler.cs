@@ -628,12 +628,12 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		List<EPrefab.Tile> placeArea = GetPlaceArea(_tile);
 		// The new card goes one layer above the tallest of the four tiles it covers. If all four
 		// are empty, GetHeightestLayerIndex plus one gives the base layer.
-		int heightestLayer = _tile.GetHeightestLayerIndex() + 1;
-		List<EPrefab.Card> heightestCardList = new List<EPrefab.Card>(); // 겹쳐진 카드의 섬들은 각각의 가장 높은 부분
+		int newLayer = _tile.GetHeightestLayerIndex() + 1;
+		List<EPrefab.Card> topCardList = new List<EPrefab.Card>(); // 겹쳐진 카드의 섬들은 각각의 가장 높은 부분
 
 		for (int i=0; i<placeArea.Count; ++i) {
-			if (placeArea[i].GetHeightestLayerIndex() + 1 > heightestLayer) {
-				heightestLayer = placeArea[i].GetHeightestLayerIndex() + 1;
+			if (placeArea[i].GetHeightestLayerIndex() + 1 > newLayer) {
+				newLayer = placeArea[i].GetHeightestLayerIndex() + 1;
 			}
 		}
 
@@ -642,20 +642,20 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		for (int i=0; i<placeArea.Count; ++i) {
 			EPrefab.Card topCard = placeArea[i].GetHeightestLayerCard();
 			if (topCard != null) {
-				heightestCardList.Add(topCard);
+				topCardList.Add(topCard);
 			}
 		}
 
 		if (card != null) {
-			for (int i=0; i<heightestCardList.Count; ++i) {
-				heightestCardList[i].AddTopCard(card);
-				card.AddBottomCard(heightestCardList[i]);
+			for (int i=0; i<topCardList.Count; ++i) {
+				topCardList[i].AddTopCard(card);
+				card.AddBottomCard(topCardList[i]);
 			}
 
-			Vector3 newIndex = new Vector3(_tile.GetPosition().x, _tile.GetPosition().y, heightestLayer);
+			Vector3 newIndex = new Vector3(_tile.GetPosition().x, _tile.GetPosition().y, newLayer);
 
-			if (heightestLayer > highestLayer) {
-				highestLayer = heightestLayer;
+			if (newLayer > highestLayer) {
+				highestLayer = newLayer;
 				higherLayer.text = string.Format("Higher Layer : {0}", highestLayer);
 			}
 
