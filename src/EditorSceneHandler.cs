@@ -560,11 +560,9 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		// example 3 once "1,2,0/3,2,0/5,2,0" is fully matched. The loop runs backwards so RemoveAt
 		// keeps the remaining indices valid.
 		for (int i=notFindBottomCardList.Count-1; i>=0; --i) {
-			// This local list shadows the cardList field; here it holds the "x,y,z" pieces of one
-			// pending card's bottom-card string.
-			string[] cardList = notFindBottomCardList[i].sBottomCards.Split('/');
-			for (int j=0; j<cardList.Length; ++j) {
-				string[] cardIndex = cardList[j].Split(',');
+			string[] bottomCardList = notFindBottomCardList[i].sBottomCards.Split('/');
+			for (int j=0; j<bottomCardList.Length; ++j) {
+				string[] cardIndex = bottomCardList[j].Split(',');
 				Vector3 bottomIndex = new Vector3(float.Parse(cardIndex[0]), float.Parse(cardIndex[1]), float.Parse(cardIndex[2]));
 				if ((int)bottomIndex.x == (int)card.GetIndex().x
 					&& (int)bottomIndex.y == (int)card.GetIndex().y
@@ -573,7 +571,7 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 					notFindBottomCardList[i].AddBottomCard(card);
 					card.AddTopCard(notFindBottomCardList[i]);
 				}
-				if (notFindBottomCardList[i].GetBottomCardCount() == cardList.Length)
+				if (notFindBottomCardList[i].GetBottomCardCount() == bottomCardList.Length)
 				{
 					notFindBottomCardList.RemoveAt(i);
 					break;
