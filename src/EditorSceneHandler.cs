@@ -515,9 +515,9 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 			cardObj.transform.position = newPosition;
 
 			card.SetIndex(newIndex);
-			CARD_NUM num = (CARD_NUM)System.Enum.Parse(typeof(CARD_NUM), data.cardNumber.ToString());
+			CARD_NUM number = (CARD_NUM)System.Enum.Parse(typeof(CARD_NUM), data.cardNumber.ToString());
 			CARD_ABILITY ability = (CARD_ABILITY)System.Enum.Parse(typeof(CARD_ABILITY), data.cardAbility.ToString());
-			card.SetCard(num);
+			card.SetCard(number);
 			card.SetCardAbility(ability);
 			card.sBottomCards = data.bottomCards;
 			card.moveTurn = data.moveTurn;
