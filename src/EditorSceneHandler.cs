@@ -893,23 +893,23 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 	private void MoveWithBottomCards(EPrefab.Card _card, Vector3 _dir)
 	{
 		for (int i=0; i<_card.GetBottomCardCount(); ++i) {
-			EPrefab.Card one = _card.GetBottomCard(i);
+			EPrefab.Card bottomCard = _card.GetBottomCard(i);
 			// While W is held, bottom cards that have nothing beneath them are left in place.
-			if (Input.GetKey(KeyCode.W) && one.GetBottomCardCount() <= 0) continue;
-			Vector3 initialPos = one.MyTransform.position;
+			if (Input.GetKey(KeyCode.W) && bottomCard.GetBottomCardCount() <= 0) continue;
+			Vector3 initialPos = bottomCard.MyTransform.position;
 			Vector3 goalPos = new Vector3(initialPos.x + _dir.x, initialPos.y + _dir.y, initialPos.z);
 
 			Vector3 dir = (goalPos - initialPos).normalized;
-			bool canMove = CanMove(one, goalPos, dir);
+			bool canMove = CanMove(bottomCard, goalPos, dir);
 			if (canMove) {
-				one.MyTransform.position = goalPos;
+				bottomCard.MyTransform.position = goalPos;
 			}
-			if (one.GetBottomCardCount() > 0) {
+			if (bottomCard.GetBottomCardCount() > 0) {
 				Vector3 dist = _dir;
 				if (!Input.GetKey(KeyCode.A)) {
 					dist = new Vector3(_dir.x * 0.5f, _dir.y * 0.5f, _dir.z);
 				}
-				MoveWithBottomCards(one, dist);
+				MoveWithBottomCards(bottomCard, dist);
 			}
 		}
 	}
@@ -925,14 +925,14 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 		float goalY = _goal.y;
 
 		for (int i=0; i<_card.GetBottomCardCount(); ++i) {
-			EPrefab.Card one = _card.GetBottomCard(i);
-			float oneX = one.MyTransform.position.x;
-			float oneY = one.MyTransform.position.y;
+			EPrefab.Card bottomCard = _card.GetBottomCard(i);
+			float bottomX = bottomCard.MyTransform.position.x;
+			float bottomY = bottomCard.MyTransform.position.y;
 
-			if (goalX > oneX+2 && _dir.x > 0) return false;
-			if (goalX < oneX-2 && _dir.x < 0) return false;
-			if (goalY > oneY+3 && _dir.y > 0) return false;
-			if (goalY < oneY-3 && _dir.y < 0) return false;
+			if (goalX > bottomX+2 && _dir.x > 0) return false;
+			if (goalX < bottomX-2 && _dir.x < 0) return false;
+			if (goalY > bottomY+3 && _dir.y > 0) return false;
+			if (goalY < bottomY-3 && _dir.y < 0) return false;
 		}
 
 		return true;
