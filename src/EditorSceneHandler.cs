@@ -450,14 +450,14 @@ public class EditorSceneHandler : MonoBehaviour, IHandlerBase, IGameScene
 						break;
 				using (StreamReader sr = new StreamReader(levelInfoPath)) {
 					var data = sr.ReadToEnd();
-					var one = JsonReader.Deserialize<Level>(data);
-					one.packIndex = i;
+					var level = JsonReader.Deserialize<Level>(data);
+					level.packIndex = i;
 					// levelIndex here is the position within the pack, starting at 0, not the file
 					// number.
-					one.levelIndex = levelCount;
-					one.levelCost = info.cost[i];
+					level.levelIndex = levelCount;
+					level.levelCost = info.cost[i];
 					levelCount++;
-					levels.Add(one);
+					levels.Add(level);
 				}
 			}
 
