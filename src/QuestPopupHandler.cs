@@ -54,7 +54,7 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
 
                 // State 2 widgets are held back and appended after the others, so they sit at the
                 // bottom of the list.
-                if (widget.QuestState == 2)
+                if (widget.QuestState == QuestManager.STATE_CLAIMED)
                 {
                     dummy_widgets.Add(widget);
                 }
@@ -64,7 +64,7 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
                 }
                 ++count;
 
-                if ((widget.QuestState) != 2)
+                if (widget.QuestState != QuestManager.STATE_CLAIMED)
                 {
                     break;
                 }
