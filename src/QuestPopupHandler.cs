@@ -36,27 +36,27 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
         int count = 0;
         QuestWidget widget = null;
 
-        List<QuestWidget> dummy_widgets = new List<QuestWidget>();
+        List<QuestWidget> claimedWidgets = new List<QuestWidget>();
 
         // Per category, widgets are added until the first quest whose state is not 2, so only one
         // unfinished quest per category is shown.
         foreach (var kvp in Singleton<QuestManager>.Instance.Quests)
         {
-            var value = kvp.Value;
+            var quests = kvp.Value;
 
-            for (int i = 0; i < value.Count; i++)
+            for (int i = 0; i < quests.Count; i++)
             {
                 widget = BMPool.GetItem<QuestWidget>("Quest", scrollArea.contentContainer.transform);
                 widget.transform.localEulerAngles = Vector3.zero;
                 widget.transform.localScale = Vector3.one;
 
-                widget.SetQuest(value[i], i);
+                widget.SetQuest(quests[i], i);
 
                 // State 2 widgets are held back and appended after the others, so they sit at the
                 // bottom of the list.
                 if (widget.QuestState == QuestManager.STATE_CLAIMED)
                 {
-                    dummy_widgets.Add(widget);
+                    claimedWidgets.Add(widget);
                 }
                 else
                 {
@@ -79,9 +79,9 @@ public class QuestPopupHandler : MonoBehaviour, IPopupWnd
         // Animation twice per event.
         QuestWidget.OnAnimation += Animation;
 
-        widgets.AddRange(dummy_widgets.ToArray());
-        dummy_widgets.Clear();
-        dummy_widgets = null;
+        widgets.AddRange(claimedWidgets.ToArray());
+        claimedWidgets.Clear();
+        claimedWidgets = null;
 
         for (int i = 0; i < widgets.Count; i++)
         {
