@@ -186,41 +186,41 @@ public class PackageClearPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     {
         float dur = 0.7f;
 
-        GameObject anyGO = null;
+        GameObject trail = null;
 
         // The completion handler returns the pooled coin, clears isAnimation and then runs the
         // caller's action, which closes the popup.
-        Sequence anySeq = new Sequence(new SequenceParms().OnComplete(() =>
+        Sequence sequence = new Sequence(new SequenceParms().OnComplete(() =>
                 {
-                    BMPool.Abandon(anyGO);
+                    BMPool.Abandon(trail);
                     isAnimation = false;
                     if(OnComplete != null)
                         OnComplete();
                 })
             );
 
-        anyGO = BMPool.GetItem("CoinTrail", null);
-        anyGO.transform.position = coinStartTrans.position;
-        anyGO.transform.localScale = Vector3.one;
-        anyGO.transform.localEulerAngles = Vector3.zero;
+        trail = BMPool.GetItem("CoinTrail", null);
+        trail.transform.position = coinStartTrans.position;
+        trail.transform.localScale = Vector3.one;
+        trail.transform.localEulerAngles = Vector3.zero;
 
         Vector3 goalPos;
         // z is moved 5 toward the camera so the coin trail draws in front of the coin counter.
         goalPos = new Vector3(coinGoalTrans.position.x, coinGoalTrans.position.y, coinGoalTrans.position.z - 5);
-        TweenParms anyParam = new TweenParms().Prop("position" , goalPos);
-        anySeq.Insert(0f, HOTween.To(anyGO.transform, dur, anyParam));
+        TweenParms parms = new TweenParms().Prop("position" , goalPos);
+        sequence.Insert(0f, HOTween.To(trail.transform, dur, parms));
 
         // Over 0.7 seconds the coin grows to 2.5x in the first half and shrinks back to 1x in the
         // second half while it moves.
-        anyParam = new TweenParms().Prop("localScale", Vector3.one * 2.5f);
-        anySeq.Insert(0f, HOTween.To(anyGO.transform, dur * 0.5f, anyParam));
-        anyParam = new TweenParms().Prop("localScale", Vector3.one);
-        anySeq.Insert(dur * 0.5f, HOTween.To(anyGO.transform, dur * 0.5f, anyParam));
+        parms = new TweenParms().Prop("localScale", Vector3.one * 2.5f);
+        sequence.Insert(0f, HOTween.To(trail.transform, dur * 0.5f, parms));
+        parms = new TweenParms().Prop("localScale", Vector3.one);
+        sequence.Insert(dur * 0.5f, HOTween.To(trail.transform, dur * 0.5f, parms));
 
         BMSoundHelper.Play("coin_add");
 
         isAnimation = true;
-        anySeq.Play();
+        sequence.Play();
     }
 
     private IEnumerator CoAnimation()
