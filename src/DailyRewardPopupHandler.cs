@@ -299,31 +299,31 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
     public static bool IsPossibleDailyReward()
     {
-        var _key = "7DAYS_REWARDS";
-        var _countKey = "7DAYS_GAIN_COUNT";
+        var dateKey = "7DAYS_REWARDS";
+        var countKey = "7DAYS_GAIN_COUNT";
 
         // Today truncated to midnight, so the Days differences below count calendar days, not
         // 24-hour spans.
-        string SERVER_TIME_FORMAT;
-        SERVER_TIME_FORMAT = DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
-        DateTime dateTimeNow = DateTime.Parse(SERVER_TIME_FORMAT);
+        string today;
+        today = DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
+        DateTime dateTimeNow = DateTime.Parse(today);
 
         //7days이벤트 설정 확인
         if (PlayerPrefs.GetInt("CAN_DAILY7", 0) == 1)
         {
-            int rewardCount = PlayerPrefs.GetInt(_countKey, 0);
+            int rewardCount = PlayerPrefs.GetInt(countKey, 0);
             if (rewardCount < 7)
             {
                 return false;
             }
             else
             {
-                string key = PlayerPrefs.GetString(_key, string.Empty);
-                if (string.IsNullOrEmpty(key))
+                string daily7Date = PlayerPrefs.GetString(dateKey, string.Empty);
+                if (string.IsNullOrEmpty(daily7Date))
                 {
                     return false;
                 }
-                DateTime prevTime = DateTime.Parse(key);
+                DateTime prevTime = DateTime.Parse(daily7Date);
                 if ((dateTimeNow - prevTime).Days <= 0)
                 {
                     return false;
@@ -333,16 +333,16 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         }
 
         //dailyreward
-        string key2 = PlayerPrefs.GetString(DAILY_KEY, string.Empty);
+        string dailyDate = PlayerPrefs.GetString(DAILY_KEY, string.Empty);
         // A missing key means it was never claimed, so the reward is available.
-        if (string.IsNullOrEmpty(key2))
+        if (string.IsNullOrEmpty(dailyDate))
         {
             return true;
         }
 
-        DateTime prevTime2 = DateTime.Parse(key2);
+        DateTime prevDailyTime = DateTime.Parse(dailyDate);
         // The claim date is stored at midnight, so any later calendar day gives Days >= 1.
-        if ((dateTimeNow - prevTime2).Days > 0)
+        if ((dateTimeNow - prevDailyTime).Days > 0)
         {
             return true;
         }
@@ -360,8 +360,8 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
         // Stored as midnight of the claim day to match the truncated date used by
         // IsPossibleDailyReward.
-        var key = System.DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
-        PlayerPrefs.SetString(DAILY_KEY, key);
+        var today = System.DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
+        PlayerPrefs.SetString(DAILY_KEY, today);
         PlayerPrefs.Save();
     }
 
@@ -489,8 +489,8 @@ public class DailyRewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                     Wallet.Gain( "coin", rewardCoin * 2, "dailyreward_video" );
                     Wallet.Save();
 
-                    var key = System.DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
-                    PlayerPrefs.SetString(DAILY_KEY, key);
+                    var today = System.DateTime.Now.ToString("yyyy-MM-dd 00:00:00");
+                    PlayerPrefs.SetString(DAILY_KEY, today);
                     PlayerPrefs.Save();
 
                     Scene.ClosePopup( "DailyRewardPopup" );
