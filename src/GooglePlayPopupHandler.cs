@@ -197,15 +197,15 @@ public class GooglePlayPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     /// </summary>
     private static void ReportProgress(string key)
     {
-        string PrefixKey = "is_achieved_" + key;
+        string achievedKey = "is_achieved_" + key;
 
-        if(PlayerPrefs.GetInt( PrefixKey, 0) == 0)
+        if(PlayerPrefs.GetInt( achievedKey, 0) == 0)
         {
             SocialInfoReporter.ReportProgress(100f, Context.SocialPlatformBase.GetSocialKey(key), (success) =>
                 {
                     if(success)
                     {
-                        PlayerPrefs.SetInt(PrefixKey, 1);
+                        PlayerPrefs.SetInt(achievedKey, 1);
                         PlayerPrefs.Save();
                     }
                 });
