@@ -368,7 +368,7 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
                 Wallet.Gain("coin", clearRewardCoin, "clear_video_reward");
 
                 Wallet.Save();
-                AnimatoinCoin(() =>
+                AnimateCoin(() =>
                 {
                     PlaySceneHandler.UpdateCoin(textCoin);
                     rewardCoinTrans.localPosition = Vector3.zero;
@@ -404,7 +404,7 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
         isAnimation = false;
     }
 
-    private void AnimatoinCoin(System.Action OnComplete)
+    private void AnimateCoin(System.Action OnComplete)
     {
         float duration = 0.7f;
         GameObject go = null;
