@@ -404,7 +404,7 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
         isAnimation = false;
     }
 
-    private void AnimateCoin(System.Action OnComplete)
+    private void AnimateCoin(System.Action onComplete)
     {
         float duration = 0.7f;
         GameObject go = null;
@@ -413,9 +413,9 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
         // plays, so the pooled object it returns is the right one.
         Sequence sequence = new Sequence(new SequenceParms().OnComplete(() =>
         {
-            if (OnComplete != null)
+            if (onComplete != null)
             {
-                OnComplete();
+                onComplete();
             }
 
             BMPool.Abandon(go);
