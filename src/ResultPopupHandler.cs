@@ -104,8 +104,8 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
 
         // Pack and level indices are zero-based, but the labels are one-based. packIndex 0,
         // levelIndex 4 gives the key "package_1_b" and a title ending in "- 5".
-        string packageKeyname = Singleton<LocalizationManager>.Instance.GetString(string.Format("package_{0}_b", currentLevelData.packIndex + 1));
-        title.text = string.Format("{0} - {1}", packageKeyname, currentLevelData.levelIndex + 1);
+        string packageName = Singleton<LocalizationManager>.Instance.GetString(string.Format("package_{0}_b", currentLevelData.packIndex + 1));
+        title.text = string.Format("{0} - {1}", packageName, currentLevelData.levelIndex + 1);
 
         bool isClear = (bool)arr[1];
         int star = (int)arr[2];
