@@ -298,13 +298,13 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
 
         if (isClear)
         {
-            string resultOnCloseClearResult = "packagescene";
+            string result = "packagescene";
 
             if (isPackageClear)
             {
-                resultOnCloseClearResult = "packageclear";
+                result = "packageclear";
             }
-            Scene.ClosePopup("ResultPopup", resultOnCloseClearResult);
+            Scene.ClosePopup("ResultPopup", result);
         }
         else
         {
@@ -321,13 +321,13 @@ public class ResultPopupHandler : MonoBehaviour, IPopupWnd
 
         if (isClear)
         {
-            string resultOnCloseClearResult = "packagescene";
+            string result = "packagescene";
 
             if (isPackageClear)
             {
-                resultOnCloseClearResult = "packageclear";
+                result = "packageclear";
             }
-            Scene.ClosePopup("ResultPopup", resultOnCloseClearResult);
+            Scene.ClosePopup("ResultPopup", result);
         }
         else
         {
