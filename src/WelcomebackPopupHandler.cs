@@ -71,15 +71,15 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     return false;
   }
 
-  private void Animation(Action _OnComplete)
+  private void Animation(Action onComplete)
   {
     float duration = 0.7f;
     GameObject go = null;
     // go is captured by the closure and assigned below, before the sequence can finish.
     Sequence mySequence = new Sequence(new SequenceParms().OnComplete(() =>
     {
-      if (_OnComplete != null)
-        _OnComplete();
+      if (onComplete != null)
+        onComplete();
       BMPool.Abandon(go);
     }));
 
