@@ -71,7 +71,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     return false;
   }
 
-  private void Animation(Action onComplete)
+  private void AnimateCoin(Action onComplete)
   {
     float duration = 0.7f;
     GameObject go = null;
@@ -127,7 +127,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     Wallet.Gain("coin", rewardCoin, "welcomeback");
     Wallet.Save();
 
-    Animation(() =>
+    AnimateCoin(() =>
    {
      Scene.ClosePopup("WelcomebackPopup");
    });
@@ -143,7 +143,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     Wallet.Gain("coin", rewardCoin, "welcomeback");
     Wallet.Save();
 
-    Animation(() =>
+    AnimateCoin(() =>
    {
      Scene.ClosePopup("WelcomebackPopup");
    });
@@ -159,7 +159,7 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     Wallet.Gain("coin", rewardCoin, "welcomeback");
     Wallet.Save();
 
-    Animation(() =>
+    AnimateCoin(() =>
     {
       Scene.ClosePopup("WelcomebackPopup");
     });
