@@ -53,17 +53,17 @@ public class WelcomebackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
   /// </summary>
   public static bool IsPossibleWelcomeGift()
   {
-    DateTime time = DateTime.Now; // 현재 시간
+    DateTime now = DateTime.Now; // 현재 시간
     if (PlayerPrefs.HasKey(KEY))
     {
-      DateTime savetime = DateTime.Parse(PlayerPrefs.GetString(KEY), CultureInfo.InvariantCulture);
-      TimeSpan span = time - savetime;
+      DateTime lastGiftTime = DateTime.Parse(PlayerPrefs.GetString(KEY), CultureInfo.InvariantCulture);
+      TimeSpan span = now - lastGiftTime;
       // Days counts whole 24-hour periods, so a grant 23 hours ago still blocks it.
       if (span.Days <= 0)
         return false;
     }
 
-    TimeSpan timeGap = time - Context.BMPlatform.lastPlayed;
+    TimeSpan timeGap = now - Context.BMPlatform.lastPlayed;
     if (timeGap.Days >= 7)
     {
       return true;
