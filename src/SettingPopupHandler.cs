@@ -39,7 +39,6 @@ public class SettingPopupHandler : MonoBehaviour, IPopupWnd
         OTHER
     }
 
-    [SerializeField]
     private void Init()
     {
         for (int i = 0; i < sfx.Length; i++)
