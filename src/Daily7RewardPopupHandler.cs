@@ -38,12 +38,12 @@ public class Daily7RewardPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		if (PlayerPrefs.GetInt(COUNT_KEY, 0) >= rewards.Length)
 			return false;
 
-		string key = PlayerPrefs.GetString(DATE_KEY, string.Empty);
-		if (string.IsNullOrEmpty(key))
+		string lastClaimDate = PlayerPrefs.GetString(DATE_KEY, string.Empty);
+		if (string.IsNullOrEmpty(lastClaimDate))
 			return true;
 
 		DateTime today = DateTime.Parse(DateTime.Now.ToString("yyyy-MM-dd 00:00:00"));
-		return (today - DateTime.Parse(key)).Days > 0;
+		return (today - DateTime.Parse(lastClaimDate)).Days > 0;
 	}
 
 	public void DoDataExchange()
