@@ -37,13 +37,13 @@ public class PackageWidget : BMRecycler
 		this.index = index;
 		title.text = Singleton<LocalizationManager>.Instance.GetString(string.Format("package_{0}_b", index + 1));
 
-		int star = 0;
+		int stars = 0;
 		for (int i = 0; i < pack.levels.Length; i++)
 		{
-			star += pack.levels[i].record.starCount;
+			stars += pack.levels[i].record.starCount;
 		}
 		textStar.gameObject.SetActive(true);
-		textStar.text = string.Format("{0}/{1}", star, pack.levels.Length * 3);
+		textStar.text = string.Format("{0}/{1}", stars, pack.levels.Length * 3);
 
 		isLock = index > DataContainer<Data.Root>.Data.gameData.record.currentPackageIndex;
 		icon.gameObject.SetActive(true);
