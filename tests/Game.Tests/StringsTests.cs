@@ -10,9 +10,9 @@ public class StringsTests
     public void EveryKeyTheCodeAsksForIsInTheStringsFile()
     {
         Harness.FreshSave();
-        var src = Directory.GetParent(System.AppContext.BaseDirectory);
-        while (!Directory.Exists(Path.Combine(src.FullName, "src"))) src = src.Parent;
-        var code = string.Join("\n", Directory.GetFiles(Path.Combine(src.FullName, "src"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
+        var root = Directory.GetParent(System.AppContext.BaseDirectory);
+        while (!Directory.Exists(Path.Combine(root.FullName, "src"))) root = root.Parent;
+        var code = string.Join("\n", Directory.GetFiles(Path.Combine(root.FullName, "src"), "*.cs", SearchOption.AllDirectories).Select(File.ReadAllText));
 
         var keys = Regex.Matches(code, @"(?:GetString|SetText)\(""([a-z_0-9]+)""\)|""(result_fanta_[a-z]+[0-9])""").Select(m => m.Groups[1].Value + m.Groups[2].Value)
             .Concat(DataContainer<Root>.Data.packs.Select(p => string.Format("package_{0}_b", p.index + 1))).Distinct().ToList();
