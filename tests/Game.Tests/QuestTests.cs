@@ -56,7 +56,7 @@ public class QuestTests
         PlayerPrefs.Save();
         Harness.Restart();
         Program.Boot();
-        Assert.Equal(1, Quests.GetState(Quest("visitday", 1)));
+        Assert.Equal(QuestManager.STATE_DONE, Quests.GetState(Quest("visitday", 1)));
     }
 
     [Fact]
@@ -76,7 +76,7 @@ public class QuestTests
         Harness.Play("wait 3");
         Assert.Equal(1, Quests.GetCount("clearlevel"));
         Assert.Equal(3, Quests.GetCount("gainstar"));
-        Assert.Equal(1, Quests.GetState(Quest("gainstar", 1)));
+        Assert.Equal(QuestManager.STATE_DONE, Quests.GetState(Quest("gainstar", 1)));
     }
 
     [Fact]
@@ -110,15 +110,15 @@ public class QuestTests
         Quests.UpdateComboQuest(2);
         Assert.Equal(21, Quests.GetCount("removedevicecount (move)"));
         Assert.Equal(6, Quests.GetCount("combo"));
-        Assert.Equal(new[] { 1, 1, 0 }, Quests.Quests["removedevicecount (move)"].Select(Quests.GetState));
-        Assert.Equal(new[] { 1, 1, 0 }, Quests.Quests["combo"].Select(Quests.GetState));
+        Assert.Equal(new[] { QuestManager.STATE_DONE, QuestManager.STATE_DONE, QuestManager.STATE_PROGRESS }, Quests.Quests["removedevicecount (move)"].Select(Quests.GetState));
+        Assert.Equal(new[] { QuestManager.STATE_DONE, QuestManager.STATE_DONE, QuestManager.STATE_PROGRESS }, Quests.Quests["combo"].Select(Quests.GetState));
         Assert.Equal(4, Quests.CanGetQuestCount);
 
         Quests.Claim(Quest("combo", 1));
         Quests.UpdateComboQuest(7);
         Harness.Restart();
-        Assert.Equal(2, Quests.GetState(Quest("combo", 1)));
-        Assert.Equal(1, PlayerPrefs.GetInt("quest_combo_2"));
+        Assert.Equal(QuestManager.STATE_CLAIMED, Quests.GetState(Quest("combo", 1)));
+        Assert.Equal(QuestManager.STATE_DONE, PlayerPrefs.GetInt("quest_combo_2"));
         Assert.Equal(3, Quests.CanGetQuestCount);
     }
 
