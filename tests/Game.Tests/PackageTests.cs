@@ -129,9 +129,9 @@ public class PackageTests
 		Harness.Play("click OnClickPackage", "tap " + L);
 		var bounce = Object.FindObjectOfType<PuddingAnimation>();
 		Assert.True(bounce.enabled);
-		Vector3 a = bounce.transform.localScale;
+		Vector3 scaleBefore = bounce.transform.localScale;
 		Harness.Play("wait 0.3");
-		Assert.NotEqual(a, bounce.transform.localScale);
+		Assert.NotEqual(scaleBefore, bounce.transform.localScale);
 
 		Harness.Play("click OnClickPlay");
 		Assert.Equal("ReadyPopup,StorePopup,FirstOfferPopup", Harness.Popups());
