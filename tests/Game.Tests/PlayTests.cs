@@ -162,7 +162,7 @@ public class PlayTests
         Card[] c = Board();
         var visible = C.VisibleCardList;
         Assert.Equal(new[] { c[3], c[4] }, visible);
-        Assert.All(c.Take(3), k => Assert.False(k.IsVisible));
+        Assert.All(c.Take(3), card => Assert.False(card.IsVisible));
 
         C.UpdateCard(c[3], true);
         C.UpdateRemove(c[3], true);
