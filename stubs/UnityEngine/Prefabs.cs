@@ -139,8 +139,8 @@ namespace UnityEngine
         static void Fill(Component c, List<Component> chain)
         {
             chain.Add(c);
-            foreach (var c2 in c.gameObject.components.ToArray())
-                if (c2 != c && !chain.Contains(c2) && c2.GetType().Assembly != typeof(Object).Assembly) Fill(c2, chain);
+            foreach (var other in c.gameObject.components.ToArray())
+                if (other != c && !chain.Contains(other) && other.GetType().Assembly != typeof(Object).Assembly) Fill(other, chain);
             foreach (var f in SerializedFields(c.GetType()))
             {
                 var t = f.FieldType;
