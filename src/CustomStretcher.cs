@@ -75,7 +75,7 @@ public class CustomStretcher : SingletonMonoBehaviour< CustomStretcher >
 
 		// Reference height 10 at 16:9, taller screens get more. 1920x1080 gives 1080/120/9*10 =
 		// 10; 2048x1536 (4:3) gives 13.33. Wider screens are clamped to 10.
-		cam.SettingsRoot.CameraSettings.orthographicSize = ( (float)Screen.height / ( (float)Screen.width / 16f ) ) / 9f * 10f;
+		cam.SettingsRoot.CameraSettings.orthographicSize = ( Screen.height / ( Screen.width / 16f ) ) / 9f * 10f;
 
 		if ( cam.SettingsRoot.CameraSettings.orthographicSize <= 10f )
 			cam.SettingsRoot.CameraSettings.orthographicSize = 10f;
