@@ -403,7 +403,7 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
         }
         else
         {
-            Scene.ShowPopup(WindowType.BoosterPopup.ToString(), (PlaySceneHandler.ITEM)selectItem.ItemKind, (object parms) =>
+            Scene.ShowPopup(WindowType.BoosterPopup.ToString(), selectItem.ItemKind, (object parms) =>
             {
                 if (parms != null)
                 {
