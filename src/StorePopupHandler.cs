@@ -149,26 +149,26 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd
     private void UpdateItem()
     {
         // After the starter pack is bought, item 0 is hidden and the rest shift into the offsets
-        // from xx[i - 1], with a shorter scroll length. Each array needs one entry per item it
+        // from posX[i - 1], with a shorter scroll length. Each array needs one entry per item it
         // places.
         if (PlayerPrefs.HasKey("BEGINNERITEM"))
         {
-            float[] xx = new float[] { -11, 2.2f, -4, 2.2f, 8.4f, 8.4f, 14.6f, -4 };
+            float[] posX = new float[] { -11, 2.2f, -4, 2.2f, 8.4f, 8.4f, 14.6f, -4 };
             items[0].gameObject.SetActive(false);
 
             for (int i = 1; i < items.Length; i++)
             {
-                items[i].localPosition = new Vector3(xx[i - 1], items[i].localPosition.y, items[i].localPosition.z);
+                items[i].localPosition = new Vector3(posX[i - 1], items[i].localPosition.y, items[i].localPosition.z);
             }
             scrollableArea.ContentLength = 19f;
         }
         else
         {
-            float[] xx = new float[] { -11, -3, 10.2f, 4, 10.2f, 16.4f, 16.4f, 22.6f, 4 };
+            float[] posX = new float[] { -11, -3, 10.2f, 4, 10.2f, 16.4f, 16.4f, 22.6f, 4 };
             items[0].gameObject.SetActive(true);
             for (int i = 0; i < items.Length; i++)
             {
-                items[i].localPosition = new Vector3(xx[i], items[i].localPosition.y, items[i].localPosition.z);
+                items[i].localPosition = new Vector3(posX[i], items[i].localPosition.y, items[i].localPosition.z);
             }
             scrollableArea.ContentLength = 27f;
         }
